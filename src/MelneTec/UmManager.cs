@@ -1,0 +1,50 @@
+using LitJson;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MelneTec
+{
+    /// <summary>
+    /// Sends analytics JSON to the activity's "sendEvent" method. The bridge class is created on
+    /// first use.
+    /// </summary>
+    public class UmManager
+    {
+
+        public static AndroidJavaClass _androidBridge;
+
+        /// <summary>
+        /// 上报日志事件，没有参数
+        /// </summary>
+        public static void ReportUMEvent(string jsoncontent)
+        {
+
+            callAndroidEvent(jsoncontent);
+        }
+
+
+        /// <summary>
+        /// 上报日志事件，有参数
+        /// </summary>
+        public static void sendUmEvent(string eventId, Dictionary<string, string> eventDict)
+        {
+            // Adds the event id to the caller's own dictionary, so that dictionary is changed. Add
+            // throws if "eventId" is already a key.
+            eventDict.Add("eventId", eventId);
+            callAndroidEvent(JsonMapper.ToJson(eventDict));
+
+
+        }
+
+
+        private static void callAndroidEvent(string eventJson)
+        {
+            if (_androidBridge == null)
+            {
+                _androidBridge = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            }
+            // Both public methods end here, so the payload is always a single JSON string.
+            _androidBridge.GetStatic<AndroidJavaObject>("currentActivity").Call("sendEvent", eventJson);
+        }
+    }
+}

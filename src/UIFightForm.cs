@@ -1,0 +1,1215 @@
+namespace PrivoNix
+{
+    using DG.Tweening;
+    using GameFramework.Event;
+    using GameFramework.ObjectPool;
+    using MoreMountains.NiceVibrations;
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using UnityEngine;
+    using UnityEngine.EventSystems;
+    using UnityEngine.UI;
+
+    /// <summary>
+    /// Battle screen form. It handles the drag that sends troops, the share bar, the grow or full
+    /// markers above player cities and the tutorial hand. CampId 0 is the player throughout.
+    /// </summary>
+    public class UIFightForm : UGuiForm, IInitializePotentialDragHandler, IEventSystemHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public GameObject _cityPrefab;
+        public Button _fightBtn;
+        public GameObject _arraw;
+        private List<CityInfoItem> _cityItems;
+        private IObjectPool<CityInfoObject> _objPool;
+        private RectTransform _rt;
+        private Camera _currentCamera;
+        private Dictionary<City, Vector2> _allCityScreenPos;
+        private List<Arrow> m_Arrow;
+        private Dictionary<City, Vector2> _TempScreenPos;
+        public GameObject ContentFr;
+        public GameObject PlayerItem;
+        public GameObject PlayerJianGeTiao;
+        public GameObject JiaHao;
+        public GameObject Stop;
+        public GameObject Content;
+        private int Count;
+        private float AllCount;
+        private List<CampData> m_CampData;
+        private List<CampData> m_CampDataFake;
+        private List<StopData> m_StopData;
+        private List<StopObj> m_StopObj;
+        private List<ArmyObjUi> m_ArmyObjUi;
+        private float ContentWidth;
+        private Dictionary<City, Vector2> _allCityScreenPosUI;
+        private bool IsStartHandMove;
+        private bool IsOverHandMove;
+        private bool isFirst;
+        private bool isChoose;
+        private Vector2 PlayerPos;
+        private Vector2 NearPos;
+        private float Distance;
+        public GameObject Hand;
+        private Game game;
+        private float Const;
+        private Camera m_Camera;
+        private float time;
+        public GameObject LeavePa;
+        public GameObject Chooese;
+        public List<GameObject> Choose;
+        public int upperLimit;
+        private bool _isDraging;
+        private List<City> _from;
+        private City _to;
+        private bool IsNew;
+        private bool IsStartRem;
+        private bool IsStartAdd;
+        private bool IsNew1;
+        private bool isDel;
+        private bool IsNext;
+        private bool IsOK;
+        private float Addtime;
+        private float delTime;
+        private Vector2 v2;
+        private Vector2 v3;
+        private Vector2 V4;
+        private Arrow m_Aw;
+        private ChooseCity _chooseCity;
+
+        public UIFightForm()
+        {
+            this.IsNew1 = true;
+            this.IsNext = true;
+            this.IsOK = true;
+            this.v2 = Vector2.zero;
+            this.v3 = Vector2.zero;
+            this.V4 = Vector2.zero;
+            this.m_Aw = new Arrow();
+        }
+
+        public void AddShow()
+        {
+            for (int i = 0; i < this.m_StopData.Count; i++)
+            {
+                for (int j = 0; j < this.m_StopObj.Count; j++)
+                {
+                    // A city not owned by the player hides both markers and stops looking further
+                    // for it.
+                    if (this.m_StopData[i].Citys.GetCityData().CampId != 0)
+                    {
+                        if (this.m_StopData[i].Citys.GetCityData().CityId != this.m_StopObj[j].Citys.GetCityData().CityId)
+                        {
+                            continue;
+                        }
+                        this.m_StopObj[j].StopObjs.SetActive(false);
+                        this.m_StopObj[j].AddObj.SetActive(false);
+                        break;
+                    }
+                    // For player cities, IsStop shows the full marker and hides the grow marker,
+                    // and the reverse when not full.
+                    if (this.m_StopData[i].Citys == this.m_StopObj[j].Citys)
+                    {
+                        if (this.m_StopData[i].IsStop)
+                        {
+                            this.m_StopObj[j].StopObjs.SetActive(true);
+                            this.m_StopObj[j].AddObj.SetActive(false);
+                        }
+                        else
+                        {
+                            this.m_StopObj[j].StopObjs.SetActive(false);
+                            this.m_StopObj[j].AddObj.SetActive(true);
+                        }
+                    }
+                }
+            }
+        }
+
+        public void CloseInterface()
+        {
+            this.LeavePa.SetActive(false);
+            base.Close(true, false);
+            // Closes first, then asks the game to reopen the main UI and reset the camera.
+            Game game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
+            game.OpenMainUI(false, true);
+            game.ResetCamera();
+            if (GameEntry.Setting.GetBool("Player.SoundEffect"))
+            {
+                TBAudio dataRow = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(1);
+                base.PlayUISound(dataRow.AudioName);
+            }
+        }
+
+        public void Leave()
+        {
+            this.LeavePa.SetActive(true);
+            if (GameEntry.Setting.GetBool("Player.SoundEffect"))
+            {
+                TBAudio dataRow = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(1);
+                base.PlayUISound(dataRow.AudioName);
+            }
+        }
+
+        public void CloseLeave()
+        {
+            this.LeavePa.SetActive(false);
+            if (GameEntry.Setting.GetBool("Player.SoundEffect"))
+            {
+                TBAudio dataRow = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(1);
+                base.PlayUISound(dataRow.AudioName);
+            }
+        }
+
+        private CityInfoItem CreateCityInfoItem(City city)
+        {
+            // Spawn gives null when the pool has nothing free. A new object is then instantiated
+            // and registered so later spawns can reuse it.
+            CityInfoObject obj2 = this._objPool.Spawn();
+            Vector2 vector = this._allCityScreenPos[city];
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, vector, this.m_Camera, out Vector2 vector2);
+            GameObject obj3;
+            if (obj2 == null)
+            {
+                obj3 = UnityEngine.Object.Instantiate<GameObject>(this._cityPrefab);
+                this._objPool.Register(CityInfoObject.Create(obj3), true);
+            }
+            else
+            {
+                obj3 = obj2.Target as GameObject;
+            }
+            // ArmyObjUi records which city each label follows so OnUpdate can reposition it.
+            ArmyObjUi item = new ArmyObjUi
+            {
+                Entity = obj3,
+                city = city
+            };
+            this.m_ArmyObjUi.Add(item);
+            obj3.SetActive(true);
+            obj3.transform.SetParent(base.transform);
+            obj3.transform.localRotation = Quaternion.identity;
+            obj3.transform.localScale = Vector3.one;
+            // The city label is placed below the city's converted screen point.
+            obj3.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(vector2.x, vector2.y - 35f, 0f);
+            return new CityInfoItem(obj3, city.GetCityData());
+        }
+
+        protected override void OnClose(bool isShutdown, object userData)
+        {
+            base.OnClose(isShutdown, userData);
+            for (int i = 0; i < this._cityItems.Count; i++)
+            {
+                this._cityItems[i].Destroy();
+            }
+            this._cityItems.Clear();
+            this._allCityScreenPos.Clear();
+            this._allCityScreenPosUI.Clear();
+            for (int j = 0; j < this.m_CampData.Count; j++)
+            {
+                UnityEngine.Object.Destroy(this.m_CampData[j].UiEntry);
+                UnityEngine.Object.Destroy(this.m_CampData[j].UiEntryInterval);
+            }
+            this.m_CampData.Clear();
+            for (int k = 0; k < this.m_StopObj.Count; k++)
+            {
+                UnityEngine.Object.Destroy(this.m_StopObj[k].AddObj.gameObject);
+                UnityEngine.Object.Destroy(this.m_StopObj[k].StopObjs.gameObject);
+            }
+            this.m_StopObj.Clear();
+            this.m_StopData.Clear();
+            this.m_ArmyObjUi.Clear();
+            this.m_CampDataFake.Clear();
+            if ((this.m_Arrow != null) && (this.m_Arrow.Count > 0))
+            {
+                this._isDraging = false;
+                // Removes arrows from the front one at a time. Null entries are removed without a
+                // Destroy call.
+                while (this.m_Arrow.Count > 0)
+                {
+                    if (this.m_Arrow[0] != null)
+                    {
+                        UnityEngine.Object.Destroy(this.m_Arrow[0].arrow);
+                    }
+                    this.m_Arrow.RemoveAt(0);
+                }
+                this.m_Arrow.Clear();
+            }
+            // The pool is destroyed on each close, and OnInit creates a new one.
+            GameEntry.ObjectPool.DestroyObjectPool<CityInfoObject>(this._objPool);
+            // Delegates built from the same target and method compare equal, so this removes the
+            // handler added in OnOpen.
+            GameEntry.Event.Unsubscribe(BattleOverEventArgs.EventId, new EventHandler<GameEventArgs>(this.OnBattleOver));
+        }
+
+        protected override void OnInit(object userData)
+        {
+            base.OnInit(userData);
+            this._cityItems = new List<CityInfoItem>();
+            this._objPool = GameEntry.ObjectPool.CreateSingleSpawnObjectPool<CityInfoObject>("cityName");
+            this._rt = base.gameObject.GetComponent<RectTransform>();
+            this._allCityScreenPos = new Dictionary<City, Vector2>();
+            this.m_Arrow = new List<Arrow>();
+            this._TempScreenPos = new Dictionary<City, Vector2>();
+            this._allCityScreenPosUI = new Dictionary<City, Vector2>();
+            this.m_StopData = new List<StopData>();
+            this.m_StopObj = new List<StopObj>();
+            this.m_ArmyObjUi = new List<ArmyObjUi>();
+            // Row 5 holds the drag hit radius as text, so a non-numeric value throws here.
+            TBConst dataRow = GameEntry.DataTable.GetDataTable<TBConst>().GetDataRow(5);
+            this.Const = float.Parse(dataRow.ConfigValue);
+        }
+
+        protected override void OnOpen(object userData)
+        {
+            base.OnOpen(userData);
+            base.DoFadeAction(0f);
+            // The UI camera is taken three levels up from this form's transform, so the form must
+            // stay at that depth.
+            this.m_Camera = base.transform.parent.parent.parent.GetComponent<Camera>();
+            base.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+            this.LeavePa.SetActive(false);
+            this.LeavePa.transform.SetAsLastSibling();
+            this.V4 = Vector2.zero;
+            int @int = GameEntry.Setting.GetInt("Player.Stage");
+            TBLevel dataRow = GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(@int);
+            this.upperLimit = dataRow.CityArmyMax;
+            this._chooseCity = new ChooseCity();
+            this.IsOK = true;
+            this.isFirst = true;
+            this.isChoose = true;
+            this.time = 0.2f;
+            this.Choose = new List<GameObject>();
+            ProcedureMain currentProcedure = (ProcedureMain)GameEntry.Procedure.CurrentProcedure;
+            this.game = currentProcedure.GetGame();
+            TBLevel data = GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(this.game.CurrentStageId);
+            // The world camera is looked up by the name set for the current stage. Its projection
+            // gives the city screen points.
+            this._currentCamera = GameObject.Find(data.Camera).GetComponent<Camera>();
+            foreach (KeyValuePair<int, City> pair in this.game.cities)
+            {
+                City key = pair.Value;
+                if (key != null)
+                {
+                    Vector2 vector2 = RectTransformUtility.WorldToScreenPoint(this._currentCamera, key.transform.position);
+                    // Screen points are shifted up 20 pixels. OnUpdate applies the same shift so
+                    // both position maps agree.
+                    vector2 = new Vector2(vector2.x, vector2.y + 20f);
+                    this._allCityScreenPos.Add(key, vector2);
+                    this._allCityScreenPosUI.Add(key, vector2);
+                    CityInfoItem item = this.CreateCityInfoItem(key);
+                    this._cityItems.Add(item);
+                }
+            }
+            // Runs after the position maps are filled, because it reads them to place the tutorial
+            // hand.
+            this.ReflashUi();
+            foreach (KeyValuePair<City, Vector2> pair2 in this._allCityScreenPos)
+            {
+                StopObj item = new StopObj();
+                item.Citys = pair2.Key;
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(base.GetComponent<RectTransform>(), pair2.Value, this.m_Camera, out Vector2 vector3);
+                item.AddObj = UnityEngine.Object.Instantiate<GameObject>(this.JiaHao, base.transform);
+                item.AddObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(vector3.x + 50f, vector3.y + 50f);
+                item.AddObj.transform.localScale = Vector3.one;
+                item.AddObj.SetActive(false);
+                item.StopObjs = UnityEngine.Object.Instantiate<GameObject>(this.Stop, base.transform);
+                item.StopObjs.GetComponent<RectTransform>().anchoredPosition = new Vector2(vector3.x + 50f, vector3.y + 50f);
+                item.StopObjs.transform.localScale = Vector3.one;
+                item.StopObjs.SetActive(false);
+                this.m_StopObj.Add(item);
+            }
+            GameFramework.DataTable.IDataTable<TBPropColor> dataTable = GameEntry.DataTable.GetDataTable<TBPropColor>();
+            foreach (KeyValuePair<int, City> pair3 in this.game.cities)
+            {
+                foreach (KeyValuePair<int, int> pair4 in this.game._campColorDict)
+                {
+                    if (pair3.Value.GetCityData().CampId == pair4.Key)
+                    {
+                        // Colours each city's mesh with its camp's table colour. Cities whose camp
+                        // has no colour entry keep their material colour.
+                        TBPropColor color = dataTable.GetDataRow(pair4.Value);
+                        ColorUtility.TryParseHtmlString("#" + color.CityColor, out Color color2);
+                        pair3.Value.transform.Find("City").GetComponent<MeshRenderer>().material.color = color2;
+                        break;
+                    }
+                }
+            }
+            GameEntry.Event.Subscribe(BattleOverEventArgs.EventId, new EventHandler<GameEventArgs>(this.OnBattleOver));
+            // Puts the hand and then the leave panel on top, so the leave panel draws above
+            // everything.
+            this.Hand.transform.SetAsLastSibling();
+            this.LeavePa.transform.SetAsLastSibling();
+        }
+
+        public void OnBeginDrag(PointerEventData eventData)
+        {
+            // Clears arrows left from any previous drag before starting a new one.
+            foreach (Arrow arrow in this.m_Arrow)
+            {
+                if (arrow != null)
+                {
+                    UnityEngine.Object.Destroy(arrow.arrow);
+                }
+            }
+            if (this._from == null)
+            {
+                this._from = new List<City>();
+            }
+            if (this._from.Count == 0)
+            {
+                this._from.Clear();
+            }
+            this.m_Arrow.Clear();
+            // Screen positions are copied when the drag starts. Hit tests during the drag use this
+            // copy, while _allCityScreenPos is rebuilt every frame in OnUpdate.
+            this._allCityScreenPosUI.Clear();
+            foreach (KeyValuePair<City, Vector2> pair in this._allCityScreenPos)
+            {
+                this._allCityScreenPosUI.Add(pair.Key, pair.Value);
+            }
+            foreach (KeyValuePair<City, Vector2> pair2 in this._allCityScreenPosUI)
+            {
+                if (!this._isDraging)
+                {
+                    // Const is the hit radius in screen pixels, read from TBConst row 5 in OnInit.
+                    // Only player cities can start a drag.
+                    if (((pair2.Value - eventData.position).magnitude < this.Const) && (pair2.Key.GetCityData().CampId == 0))
+                    {
+                        this._from.Add(pair2.Key);
+                        this._isDraging = true;
+                        GameObject obj2 = UnityEngine.Object.Instantiate<GameObject>(this._arraw);
+                        obj2.transform.SetParent(base.transform);
+                        obj2.transform.localScale = Vector3.one;
+                        obj2.SetActive(true);
+                        RectTransform component = obj2.GetComponent<RectTransform>();
+                        Vector2 vector = new Vector2();
+                        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair2.Value, this.m_Camera, out vector))
+                        {
+                            component.anchoredPosition3D = vector;
+                            component.rotation = Quaternion.identity;
+                        }
+                        Arrow item = new Arrow();
+                        item.arrow = obj2;
+                        item.IsDelete = true;
+                        item.pos = pair2.Key;
+                        this.m_Arrow.Add(item);
+                        pair2.Key.transform.Find("City/Plane").gameObject.SetActive(true);
+                        MMVibrationManager.Haptic(HapticTypes.Selection, false, false, null, -1);
+                        // When OnUpdate has already handled the press sound (isChoose false), the
+                        // loop just stops here without playing it again.
+                        if (!this.isChoose)
+                        {
+                            break;
+                        }
+                        if (GameEntry.Setting.GetBool("Player.SoundEffect"))
+                        {
+                            TBAudio dataRow = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(14);
+                            base.PlayUISound(dataRow.AudioName);
+                        }
+                        this.isChoose = true;
+                        return;
+                    }
+                }
+            }
+        }
+
+        private void OnBattleOver(object sender, GameEventArgs e)
+        {
+            base.Close(true, false);
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (this._isDraging && (this._from != null))
+            {
+                this.IsNext = true;
+                foreach (KeyValuePair<City, Vector2> pair in this._allCityScreenPosUI)
+                {
+                    if (this._isDraging && ((pair.Value - eventData.position).magnitude < this.Const) && (pair.Key.GetCityData().CampId == 0))
+                    {
+                        this.IsStartAdd = true;
+                        this.isDel = false;
+                        RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair.Value, this.m_Camera, out Vector2 vector);
+                        for (int i = 0; i < this.m_Arrow.Count; i++)
+                        {
+                            // The arrow is matched by its anchored position, which equals the
+                            // city's converted screen point set when the arrow was created.
+                            if (vector == this.m_Arrow[i].arrow.GetComponent<RectTransform>().anchoredPosition)
+                            {
+                                // The last remaining arrow is never removed, so a drag always
+                                // keeps at least one source.
+                                if (this.m_Arrow.Count > 1)
+                                {
+                                    this.isDel = true;
+                                    this.v3 = pair.Value;
+                                    if (this.IsStartRem)
+                                    {
+                                        // Only arrows marked IsDelete can be removed. The first
+                                        // arrow from OnBeginDrag is marked at creation. Arrows
+                                        // added mid-drag are marked only after the pointer leaves
+                                        // their radius (see the check on v2).
+                                        if (this.m_Arrow[i].IsDelete)
+                                        {
+                                            UnityEngine.Object.Destroy(this.m_Arrow[i].arrow.gameObject);
+                                            this.m_Arrow.RemoveAt(i);
+                                            pair.Key.transform.Find("City/Plane").gameObject.SetActive(false);
+                                            this._from.Remove(pair.Key);
+                                            MMVibrationManager.Haptic(HapticTypes.Selection, false, false, null, -1);
+                                        }
+                                        // Blocks re-adding the city just removed until the pointer
+                                        // leaves its radius and the v3 check resets IsNew1.
+                                        this.IsNew1 = false;
+                                    }
+                                }
+                                this.IsNext = false;
+                                this.IsStartAdd = false;
+                                break;
+                            }
+                        }
+                        this.v2 = pair.Value;
+                        if (this.IsNew && this.IsNew1)
+                        {
+                            this._from.Add(pair.Key);
+                            this._isDraging = true;
+                            GameObject obj2 = UnityEngine.Object.Instantiate<GameObject>(this._arraw);
+                            obj2.transform.SetParent(base.transform);
+                            obj2.transform.localScale = Vector3.one;
+                            obj2.SetActive(true);
+                            RectTransform component = obj2.GetComponent<RectTransform>();
+                            Vector2 vector2 = new Vector2();
+                            if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair.Value, this.m_Camera, out vector2))
+                            {
+                                component.anchoredPosition3D = vector2;
+                                component.rotation = Quaternion.identity;
+                            }
+                            Arrow item = new Arrow();
+                            item.arrow = obj2;
+                            item.IsDelete = false;
+                            item.pos = pair.Key;
+                            this.m_Arrow.Add(item);
+                            pair.Key.transform.Find("City/Plane").gameObject.SetActive(true);
+                            this.m_Aw = item;
+                            this.IsNew = false;
+                            this.IsStartAdd = false;
+                            this.Addtime = 0f;
+                            MMVibrationManager.Haptic(HapticTypes.Selection, false, false, null, -1);
+                            if (GameEntry.Setting.GetBool("Player.SoundEffect"))
+                            {
+                                TBAudio dataRow = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(14);
+                                base.PlayUISound(dataRow.AudioName);
+                            }
+                        }
+                        this.V4 = pair.Value;
+                        this._chooseCity.choosecity = pair.Key;
+                        this._chooseCity.pos = pair.Value;
+                    }
+                    else if (this._isDraging && ((pair.Value - eventData.position).magnitude < this.Const) && (pair.Key.GetCityData().CampId != 0))
+                    {
+                        if (this._chooseCity.choosecity != null)
+                        {
+                            // Const-20 gives hysteresis. The current target is kept while the
+                            // pointer stays well inside its radius, even if another city's radius
+                            // overlaps.
+                            if ((this._chooseCity.pos - eventData.position).magnitude < (this.Const - 20f))
+                            {
+                                this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(true);
+                            }
+                            else
+                            {
+                                this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(false);
+                                this._chooseCity.choosecity = pair.Key;
+                                this._chooseCity.pos = pair.Value;
+                                this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(true);
+                                this.V4 = pair.Value;
+                            }
+                        }
+                        else
+                        {
+                            this._chooseCity.choosecity = pair.Key;
+                            this._chooseCity.pos = pair.Value;
+                            this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(true);
+                            this.V4 = pair.Value;
+                        }
+                    }
+                    if (this._isDraging)
+                    {
+                        // The pointer is near some city, so the highlight clearing below is
+                        // skipped.
+                        if ((pair.Value - eventData.position).magnitude < (this.Const - 20f))
+                        {
+                            this.IsNext = false;
+                        }
+                    }
+                }
+                // Leaving the radius of the city last hovered cancels a pending add timer. It also
+                // makes the newest added arrow removable.
+                if (((this.v2 != Vector2.zero) && this._isDraging) && ((this.v2 - eventData.position).magnitude > this.Const))
+                {
+                    if (this.m_Aw != null)
+                    {
+                        for (int j = 0; j < this.m_Arrow.Count; j++)
+                        {
+                            if (this.m_Aw == this.m_Arrow[j])
+                            {
+                                this.m_Arrow[j].IsDelete = true;
+                                this.m_Aw = new Arrow();
+                                break;
+                            }
+                        }
+                    }
+                    this.IsStartAdd = false;
+                    this.Addtime = 0f;
+                    this.IsNew = false;
+                    this.v2 = Vector2.zero;
+                }
+                // Leaving the city whose removal was pending re-enables adding and resets the
+                // remove timer.
+                if (((this.v3 != Vector2.zero) && this._isDraging) && ((this.v3 - eventData.position).magnitude > this.Const))
+                {
+                    this.IsNew1 = true;
+                    this.v3 = Vector2.zero;
+                    this.IsStartRem = false;
+                    this.isDel = false;
+                    this.delTime = 0f;
+                }
+                // Leaving the current target's radius drops the target. The highlight is cleared
+                // only for non-player cities, since player cities keep their selected plane.
+                if (((this.V4 != Vector2.zero) && this._isDraging) && ((this.V4 - eventData.position).magnitude > this.Const))
+                {
+                    if (this._chooseCity.choosecity.GetCityData().CampId != 0)
+                    {
+                        this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(false);
+                    }
+                    this.V4 = Vector2.zero;
+                    this._chooseCity = null;
+                    this._chooseCity = new ChooseCity();
+                }
+                // When the pointer is over no city, every non-player highlight is cleared.
+                if (this.IsNext)
+                {
+                    foreach (KeyValuePair<City, Vector2> pair3 in this._allCityScreenPosUI)
+                    {
+                        if (pair3.Key.GetCityData().CampId != 0)
+                        {
+                            pair3.Key.transform.Find("City/Plane").gameObject.SetActive(false);
+                        }
+                    }
+                }
+                foreach (Arrow arrow in this.m_Arrow)
+                {
+                    RectTransform transform = arrow.arrow.GetComponent<RectTransform>();
+                    Vector2 vector3 = new Vector2();
+                    // Every arrow is re-aimed and stretched from its own source city to the
+                    // current pointer.
+                    if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, eventData.position, this.m_Camera, out vector3))
+                    {
+                        Vector2 vector4 = vector3 - transform.anchoredPosition;
+                        if (vector4 != Vector2.zero)
+                        {
+                            // 57.29578 converts radians to degrees for the Z rotation. A zero
+                            // vector is skipped because its direction is undefined.
+                            float z = Mathf.Atan2(vector4.y, vector4.x) * 57.29578f;
+                            transform.rotation = Quaternion.Euler(0f, 0f, z);
+                        }
+                        // The arrow length is snapped to whole 30-unit steps and rounds up only
+                        // when the remainder exceeds 25. For example, a distance of 85 gives 60
+                        // and a distance of 86 gives 90.
+                        int num3 = Mathf.FloorToInt(vector4.magnitude / 30f);
+                        if ((vector4.magnitude % 30f) > 25f)
+                        {
+                            num3++;
+                        }
+                        transform.sizeDelta = new Vector2((float)(30 * num3), transform.sizeDelta.y);
+                    }
+                }
+            }
+        }
+
+        protected override void OnUpdate(float elapseSeconds, float realElapseSeconds)
+        {
+            base.OnUpdate(elapseSeconds, realElapseSeconds);
+            foreach (CityInfoItem item in this._cityItems)
+            {
+                item.Update();
+            }
+            // Screen positions are rebuilt each frame because the cities are drawn by a world
+            // camera. The same +20 offset as in OnOpen keeps hit tests consistent.
+            this._allCityScreenPos.Clear();
+            foreach (KeyValuePair<int, City> pair in this.game.cities)
+            {
+                Vector2 vector2 = RectTransformUtility.WorldToScreenPoint(this._currentCamera, pair.Value.transform.position);
+                vector2 = new Vector2(vector2.x, vector2.y + 20f);
+                this._allCityScreenPos.Add(pair.Value, vector2);
+            }
+            for (int i = 0; i < this.m_ArmyObjUi.Count; i++)
+            {
+                foreach (KeyValuePair<City, Vector2> pair2 in this._allCityScreenPos)
+                {
+                    if (this.m_ArmyObjUi[i].city == pair2.Key)
+                    {
+                        RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair2.Value, this.m_Camera, out Vector2 vector3);
+                        this.m_ArmyObjUi[i].Entity.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(vector3.x, vector3.y - 65f, 0f);
+                        break;
+                    }
+                }
+            }
+            // The grow and full markers follow their city at a fixed +45 offset up and right.
+            for (int j = 0; j < this.m_StopObj.Count; j++)
+            {
+                foreach (KeyValuePair<City, Vector2> pair3 in this._allCityScreenPos)
+                {
+                    if (this.m_StopObj[j].Citys == pair3.Key)
+                    {
+                        RectTransformUtility.ScreenPointToLocalPointInRectangle(base.GetComponent<RectTransform>(), pair3.Value, this.m_Camera, out Vector2 vector4);
+                        this.m_StopObj[j].StopObjs.GetComponent<RectTransform>().anchoredPosition3D = new Vector2(vector4.x + 45f, vector4.y + 45f);
+                        this.m_StopObj[j].AddObj.GetComponent<RectTransform>().anchoredPosition3D = new Vector2(vector4.x + 45f, vector4.y + 45f);
+                        break;
+                    }
+                }
+            }
+            this.Occupy();
+            if (this.IsStartHandMove)
+            {
+                // The coroutine is started by name so that StopCoroutine with the same name can
+                // stop it.
+                base.StartCoroutine("HandMove");
+                this.IsStartHandMove = false;
+            }
+            // The first drag hides the tutorial hand. IsOverHandMove keeps it hidden until
+            // ReflashUi runs again.
+            if (this._isDraging && !this.IsOverHandMove)
+            {
+                base.StopCoroutine("HandMove");
+                this.Hand.SetActive(false);
+                this.IsOverHandMove = true;
+            }
+            this.UpdataUI();
+            // A pointer held over a new player city for more than 0.2 s arms IsNew. Only then does
+            // OnDrag add that city as an extra source, so brushing past a city does not select it.
+            if (this.IsStartAdd)
+            {
+                this.Addtime += Time.deltaTime;
+                this.isDel = false;
+                if (this.Addtime > 0.2f)
+                {
+                    this.IsNew = true;
+                    this.IsStartAdd = false;
+                    this.Addtime = 0f;
+                }
+            }
+            // Hovering over an already-selected city for more than 0.3 s arms IsStartRem. The next
+            // OnDrag over it then removes its arrow.
+            if (this.isDel)
+            {
+                this.delTime += Time.deltaTime;
+                if (this.delTime > 0.3f)
+                {
+                    this.IsStartRem = true;
+                    this.isDel = false;
+                    this.delTime = 0f;
+                }
+            }
+            // A press on a player city outside a drag only lights its plane and plays the sound.
+            // Setting isChoose false tells OnBeginDrag not to play the sound again.
+            if (Input.GetMouseButtonDown(0))
+            {
+                foreach (KeyValuePair<City, Vector2> pair4 in this._allCityScreenPosUI)
+                {
+                    if (!this._isDraging)
+                    {
+                        if (((pair4.Value - new Vector2(Input.mousePosition.x, Input.mousePosition.y)).magnitude < this.Const) && (pair4.Key.GetCityData().CampId == 0))
+                        {
+                            pair4.Key.transform.gameObject.transform.Find("City/Plane").gameObject.SetActive(true);
+                            this.isChoose = false;
+                            if (!GameEntry.Setting.GetBool("Player.SoundEffect"))
+                            {
+                                break;
+                            }
+                            TBAudio dataRow = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(14);
+                            base.PlayUISound(dataRow.AudioName);
+                            break;
+                        }
+                    }
+                }
+            }
+            // Releasing without a drag turns the plane back off.
+            if (Input.GetMouseButtonUp(0))
+            {
+                foreach (KeyValuePair<City, Vector2> pair5 in this._allCityScreenPosUI)
+                {
+                    if (!this._isDraging)
+                    {
+                        if (((pair5.Value - new Vector2(Input.mousePosition.x, Input.mousePosition.y)).magnitude < this.Const) && (pair5.Key.GetCityData().CampId == 0))
+                        {
+                            pair5.Key.transform.gameObject.transform.Find("City/Plane").gameObject.SetActive(false);
+                            break;
+                        }
+                    }
+                }
+            }
+            // Iterates over a copy because arrows are removed from m_Arrow inside the loop. An
+            // arrow whose source city changed owner is dropped, along with that city as a source.
+            foreach (Arrow arrow in new List<Arrow>(this.m_Arrow))
+            {
+                foreach (KeyValuePair<City, Vector2> pair6 in this._allCityScreenPos)
+                {
+                    if ((arrow.pos == pair6.Key) && (pair6.Key.GetCityData().CampId != 0))
+                    {
+                        UnityEngine.Object.Destroy(arrow.arrow.gameObject);
+                        this.m_Arrow.Remove(arrow);
+                        this._from.Remove(pair6.Key);
+                        break;
+                    }
+                }
+            }
+        }
+
+        public void OnEndDrag(PointerEventData eventData)
+        {
+            if (this._isDraging)
+            {
+                if (this._TempScreenPos != null)
+                {
+                    // This uses Add, so any key already present in _allCityScreenPosUI would
+                    // throw.
+                    foreach (KeyValuePair<City, Vector2> pair in this._TempScreenPos)
+                    {
+                        this._allCityScreenPosUI.Add(pair.Key, pair.Value);
+                    }
+                    this._TempScreenPos.Clear();
+                }
+                this.IsStartAdd = false;
+                this.Addtime = 0f;
+                this.IsNew = false;
+                this.v2 = Vector2.zero;
+                foreach (KeyValuePair<City, Vector2> pair2 in this._allCityScreenPosUI)
+                {
+                    pair2.Key.transform.gameObject.transform.Find("City/Plane").gameObject.SetActive(false);
+                }
+                // Fires one StartFight event per selected source city. A source is skipped if it
+                // is no longer the player's or if it is the target itself. Without a target,
+                // nothing is sent.
+                for (int i = 0; i < this._from.Count; i++)
+                {
+                    if (((this._from[i].GetCityData().CampId == 0) && (this._chooseCity.choosecity != null)) && (this._from[i] != this._chooseCity.choosecity))
+                    {
+                        this._to = this._chooseCity.choosecity;
+                        if (GameEntry.Setting.GetBool("Player.SoundEffect"))
+                        {
+                            TBAudio dataRow = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(16);
+                            base.PlayUISound(dataRow.AudioName);
+                        }
+                        GameEntry.Event.Fire(this, StartFightEventArgs.Create(this._from[i].GetCityData().CityId, this._to.GetCityData().CityId, this._from[i].GetCityData().CampId));
+                    }
+                }
+                foreach (Arrow arrow in this.m_Arrow)
+                {
+                    if (arrow != null)
+                    {
+                        UnityEngine.Object.Destroy(arrow.arrow);
+                    }
+                }
+                // Clearing here means every drag starts with an empty source list.
+                this._from.Clear();
+                this.m_Arrow.Clear();
+                this._isDraging = false;
+            }
+        }
+
+        public void OnInitializePotentialDrag(PointerEventData eventData)
+        {
+        }
+
+        public void Occupy()
+        {
+            this.time += Time.deltaTime;
+            if (this.time > 0.2f)
+            {
+                this.UpdateArmysData();
+                this.time = 0f;
+            }
+            for (int i = 0; i < this.m_CampDataFake.Count; i++)
+            {
+                float num2 = ((float)this.m_CampDataFake[i].ArrmyCount) / this.AllCount;
+                if (i == 0)
+                {
+                    this.m_CampDataFake[i].UiEntry.GetComponent<RectTransform>().anchoredPosition = new Vector2(this.Content.GetComponent<RectTransform>().anchoredPosition.x - (this.Content.GetComponent<RectTransform>().sizeDelta.x / 2f), this.Content.GetComponent<RectTransform>().anchoredPosition.y);
+                }
+                else
+                {
+                    this.m_CampDataFake[i].UiEntry.GetComponent<RectTransform>().anchoredPosition = new Vector2(this.m_CampDataFake[i - 1].UiEntryInterval.GetComponent<RectTransform>().anchoredPosition.x + this.m_CampDataFake[i - 1].UiEntryInterval.GetComponent<RectTransform>().sizeDelta.x, this.Content.GetComponent<RectTransform>().anchoredPosition.y);
+                }
+                // m_CampDataFake and m_CampData hold the same CampData instances, because
+                // ReflashUi adds each item to both lists. So this eases the shared value toward
+                // the target share. With factor deltaTime*5 at 60 fps (about 0.083), each frame
+                // closes roughly 8% of the remaining gap.
+                this.m_CampDataFake[i].lerpVelue = Mathf.Lerp(this.m_CampData[i].lerpVelue, num2, Time.deltaTime * 5f);
+                // Snaps to exactly 1 once the value is within 0.001, so a camp holding everything
+                // fills the bar width completely.
+                if (this.m_CampDataFake[i].lerpVelue > 0.999f)
+                {
+                    this.m_CampDataFake[i].lerpVelue = 1f;
+                }
+                // The segment width is ContentWidth times the share. For example, a share of 0.25
+                // on a 400-wide bar gives 100.
+                this.m_CampDataFake[i].UiEntry.GetComponent<RectTransform>().sizeDelta = new Vector2(this.ContentWidth * this.m_CampDataFake[i].lerpVelue, this.Content.GetComponent<RectTransform>().sizeDelta.y);
+                if (this.m_CampDataFake[i].lerpVelue < 0.01f)
+                {
+                    this.m_CampDataFake[i].UiEntryInterval.GetComponent<RectTransform>().anchoredPosition = this.m_CampDataFake[i - 1].UiEntryInterval.GetComponent<RectTransform>().anchoredPosition;
+                }
+                else
+                {
+                    this.m_CampDataFake[i].UiEntryInterval.GetComponent<RectTransform>().anchoredPosition = new Vector2(this.m_CampDataFake[i].UiEntry.GetComponent<RectTransform>().anchoredPosition.x + this.m_CampDataFake[i].UiEntry.GetComponent<RectTransform>().sizeDelta.x, this.Content.GetComponent<RectTransform>().anchoredPosition.y);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Loops forever: it shrinks on the player city, slides to the nearest camp -1 city, then
+        /// grows. It ends only through StopCoroutine.
+        /// </summary>
+        private IEnumerator HandMove()
+        {
+            float SmallTime = 0.7f;
+            float MoveTime = 0.5f;
+            float BigTime = 0.5f;
+            this.Hand.SetActive(true);
+            if (this.NearPos == Vector2.zero)
+            {
+                foreach (KeyValuePair<City, Vector2> pair in this._allCityScreenPos)
+                {
+                    if (pair.Key.GetCityData().CampId == 0)
+                    {
+                        this.PlayerPos = pair.Value;
+                        break;
+                    }
+                }
+                foreach (KeyValuePair<City, Vector2> pair2 in this._allCityScreenPos)
+                {
+                    if (pair2.Key.GetCityData().CampId == -1)
+                    {
+                        Vector2 value = pair2.Value;
+                        // A zero Distance means no candidate has been measured yet. This branch
+                        // stores the distance without a position, so the next candidate becomes
+                        // the first NearPos.
+                        if (this.Distance != 0f)
+                        {
+                            if (this.Distance >= Vector2.Distance(this.PlayerPos, value))
+                            {
+                                this.Distance = Vector2.Distance(this.PlayerPos, value);
+                                this.NearPos = value;
+                            }
+                        }
+                        else
+                        {
+                            this.Distance = Vector2.Distance(this.PlayerPos, value);
+                        }
+                    }
+                }
+                // The out parameter overwrites the stored screen point with its local position in
+                // this form.
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(base.GetComponent<RectTransform>(), this.NearPos, this.m_Camera, out this.NearPos);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(base.GetComponent<RectTransform>(), this.PlayerPos, this.m_Camera, out this.PlayerPos);
+            }
+            while (true)
+            {
+                this.Hand.GetComponent<RectTransform>().transform.localScale = new Vector3(1f, 1f, 1f);
+                this.Hand.GetComponent<RectTransform>().anchoredPosition = this.PlayerPos;
+                this.Hand.GetComponent<RectTransform>().transform.DOScale(new Vector3(0.5f, 0.5f, 1f), SmallTime);
+                yield return new WaitForSeconds(SmallTime);
+                this.Hand.GetComponent<RectTransform>().DOAnchorPos(this.NearPos, MoveTime, false);
+                yield return new WaitForSeconds(MoveTime);
+                this.Hand.GetComponent<RectTransform>().transform.DOScale(new Vector3(0.6f, 0.6f, 1f), BigTime);
+                yield return new WaitForSeconds(BigTime);
+            }
+        }
+
+        public void ReflashUi()
+        {
+            // New lists are created on each call, so bar entries from a previous call are no
+            // longer tracked here.
+            this.m_CampData = new List<CampData>();
+            this.m_CampDataFake = new List<CampData>();
+            this.AllCount = 0f;
+            this.Count = 0;
+            this.PlayerPos = Vector2.zero;
+            this.NearPos = Vector2.zero;
+            this.Distance = 0f;
+            this.IsOverHandMove = false;
+            foreach (KeyValuePair<City, Vector2> pair in this._allCityScreenPos)
+            {
+                if (pair.Key.GetCityData().CampId == 0)
+                {
+                    this.PlayerPos = pair.Value;
+                    break;
+                }
+            }
+            // Chooses the camp -1 city nearest to the first player city found as the hand's
+            // target. Because the comparison uses >=, a later city at equal distance wins.
+            foreach (KeyValuePair<City, Vector2> pair2 in this._allCityScreenPos)
+            {
+                if (pair2.Key.GetCityData().CampId == -1)
+                {
+                    Vector2 vector2 = pair2.Value;
+                    if (this.Distance != 0f)
+                    {
+                        if (this.Distance >= Vector2.Distance(this.PlayerPos, vector2))
+                        {
+                            this.Distance = Vector2.Distance(this.PlayerPos, vector2);
+                            this.NearPos = vector2;
+                        }
+                    }
+                    else
+                    {
+                        this.Distance = Vector2.Distance(this.PlayerPos, vector2);
+                        this.NearPos = vector2;
+                    }
+                }
+            }
+            // PlayerPos and NearPos are converted in place from screen points to this form's local
+            // space, which HandMove's anchoredPosition needs.
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(base.GetComponent<RectTransform>(), this.NearPos, this.m_Camera, out this.NearPos);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(base.GetComponent<RectTransform>(), this.PlayerPos, this.m_Camera, out this.PlayerPos);
+            this.IsStartHandMove = true;
+            List<CampData> list = new List<CampData>();
+            foreach (KeyValuePair<int, City> pair3 in this.game.cities)
+            {
+                CampData item = new CampData();
+                if (pair3.Value.GetCityData().CampId == 0)
+                {
+                    this.Count++;
+                    item.CampID = 0;
+                    item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
+                    // The player's colour comes from settings here, but the bar entries below take
+                    // their colour from the camp colour table.
+                    item.ArrmyColor = GameEntry.Setting.GetString("Player.ArmyColor");
+                }
+                else if (pair3.Value.GetCityData().CampId == 1)
+                {
+                    this.Count++;
+                    item.CampID = 1;
+                    item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
+                }
+                else if (pair3.Value.GetCityData().CampId == 2)
+                {
+                    this.Count++;
+                    item.CampID = 2;
+                    item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
+                }
+                else if (pair3.Value.GetCityData().CampId == 3)
+                {
+                    this.Count++;
+                    item.CampID = 3;
+                    item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
+                }
+                else if (pair3.Value.GetCityData().CampId == 4)
+                {
+                    this.Count++;
+                    item.CampID = 4;
+                    item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
+                }
+                list.Add(item);
+            }
+            GameFramework.DataTable.IDataTable<TBPropColor> dataTable = GameEntry.DataTable.GetDataTable<TBPropColor>();
+            // Count is the number of cities in camps 0 to 4, not the number of camps. One bar
+            // entry is created per counted city, with CampID values 0 to Count-1, and troops are
+            // summed only into entries whose CampID matches.
+            for (int i = 0; i < this.Count; i++)
+            {
+                CampData item = new CampData();
+                item.CampID = i;
+                item.ArrmyCount = 0;
+                item.lerpVelue = 0f;
+                item.UiEntry = UnityEngine.Object.Instantiate<GameObject>(this.PlayerItem, this.ContentFr.transform);
+                item.UiEntryInterval = UnityEngine.Object.Instantiate<GameObject>(this.PlayerJianGeTiao, this.ContentFr.transform);
+                item.UiEntry.SetActive(true);
+                item.UiEntryInterval.SetActive(true);
+                foreach (KeyValuePair<int, int> pair5 in this.game._campColorDict)
+                {
+                    if (item.CampID == pair5.Key)
+                    {
+                        TBPropColor color = dataTable.GetDataRow(pair5.Value);
+                        // The table stores colours without a leading "#", so one is prepended
+                        // before parsing.
+                        ColorUtility.TryParseHtmlString("#" + color.PlaneColor, out Color color2);
+                        item.ArrmyColor = color.PlaneColor.ToString();
+                        item.UiEntry.GetComponent<Image>().color = color2;
+                        break;
+                    }
+                }
+                this.m_CampData.Add(item);
+                this.m_CampDataFake.Add(item);
+            }
+            // Seeds the per-camp totals from the city snapshot. Each city goes into the first
+            // entry with a matching CampID only.
+            for (int j = 0; j < list.Count; j++)
+            {
+                for (int k = 0; k < this.m_CampData.Count; k++)
+                {
+                    if (list[j].CampID == this.m_CampData[k].CampID)
+                    {
+                        this.m_CampData[k].ArrmyCount += list[j].ArrmyCount;
+                        break;
+                    }
+                }
+            }
+            this.ContentWidth = this.Content.GetComponent<RectTransform>().sizeDelta.x;
+        }
+
+        public void RemoveUi()
+        {
+            // With nothing to remove, the method returns early.
+            if (this.m_StopObj == null || this.m_StopObj.Count == 0)
+                return;
+            for (int i = 0; i < this.m_StopObj.Count; i++)
+            {
+                UnityEngine.Object.Destroy(this.m_StopObj[i].AddObj);
+                UnityEngine.Object.Destroy(this.m_StopObj[i].StopObjs);
+            }
+            this.m_StopObj.Clear();
+        }
+
+        public void UpdataUI()
+        {
+            foreach (KeyValuePair<City, Vector2> pair in this._allCityScreenPos)
+            {
+                bool flag = false;
+                if (pair.Key.GetCityData().CampId == 0)
+                {
+                    // A player city below upperLimit (CityArmyMax of the stage) is marked as able
+                    // to grow. At or above the limit it is marked full. Each city keeps one
+                    // StopData entry, matched by CityId.
+                    if (pair.Key.GetCityData().ArmyNum < this.upperLimit)
+                    {
+                        if (this.m_StopData.Count == 0)
+                        {
+                            StopData item = new StopData();
+                            item.Citys = pair.Key;
+                            item.IsStop = false;
+                            this.m_StopData.Add(item);
+                        }
+                        else
+                        {
+                            for (int k = 0; k < this.m_StopData.Count; k++)
+                            {
+                                if (this.m_StopData[k].Citys.GetCityData().CityId == pair.Key.GetCityData().CityId)
+                                {
+                                    if (this.m_StopData[k].IsStop)
+                                    {
+                                        this.m_StopData[k].IsStop = false;
+                                    }
+                                    flag = true;
+                                    break;
+                                }
+                            }
+                            // This is the first time the city is seen under the limit, so an entry
+                            // is added for it.
+                            if (!flag)
+                            {
+                                StopData data2 = new StopData();
+                                data2.Citys = pair.Key;
+                                data2.IsStop = false;
+                                this.m_StopData.Add(data2);
+                            }
+                        }
+                    }
+                    else if (this.m_StopData.Count == 0)
+                    {
+                        StopData data3 = new StopData();
+                        data3.Citys = pair.Key;
+                        data3.IsStop = true;
+                        this.m_StopData.Add(data3);
+                    }
+                    else
+                    {
+                        for (int m = 0; m < this.m_StopData.Count; m++)
+                        {
+                            if (this.m_StopData[m].Citys.GetCityData().CityId == pair.Key.GetCityData().CityId)
+                            {
+                                if (!this.m_StopData[m].IsStop)
+                                {
+                                    this.m_StopData[m].IsStop = true;
+                                }
+                                flag = true;
+                                break;
+                            }
+                        }
+                        // This is the first time the city is seen at the limit, so an entry is
+                        // added for it.
+                        if (!flag)
+                        {
+                            StopData data4 = new StopData();
+                            data4.Citys = pair.Key;
+                            data4.IsStop = true;
+                            this.m_StopData.Add(data4);
+                        }
+                    }
+                }
+            }
+            this.AddShow();
+        }
+
+        public void UpdateArmysData()
+        {
+            for (int i = 0; i < this.m_CampData.Count; i++)
+            {
+                // Counts are rebuilt from scratch on each refresh. Occupy calls this about every
+                // 0.2 s, so nothing accumulates between calls.
+                this.m_CampData[i].ArrmyCount = 0;
+            }
+            this.AllCount = 0f;
+            int num2 = 0;
+            foreach (KeyValuePair<int, City> pair in this.game.cities)
+            {
+                for (int j = 0; j < this.m_CampData.Count; j++)
+                {
+                    if (this.m_CampData[j].CampID == pair.Value.GetCityData().CampId)
+                    {
+                        this.m_CampData[j].ArrmyCount += pair.Value.GetCityData().ArmyNum;
+                        this.AllCount += (float)pair.Value.GetCityData().ArmyNum;
+                    }
+                }
+                // Cities with a negative CampId have no bar entry. Their troops still go into
+                // AllCount through num2, so the visible segments sum to less than the full width
+                // while such cities hold troops.
+                if (pair.Value.GetCityData().CampId < 0)
+                {
+                    num2 += pair.Value.GetCityData().ArmyNum;
+                }
+            }
+            // Armies in transit are added to their camp's bar entry.
+            if (this.game.ArmiesList.Count != 0)
+            {
+                for (int k = 0; k < this.game.ArmiesList.Count; k++)
+                {
+                    for (int num5 = 0; num5 < this.m_CampData.Count; num5++)
+                    {
+                        if (this.game.ArmiesList[k].Camp == this.m_CampData[num5].CampID)
+                        {
+                            this.m_CampData[num5].ArrmyCount += this.game.ArmiesList[k].totalNum;
+                        }
+                    }
+                    // Armies in transit always count toward the total, even when their camp has no
+                    // bar entry.
+                    this.AllCount += this.game.ArmiesList[k].totalNum;
+                }
+            }
+            this.AllCount += num2;
+            // On the first refresh the shares are written straight into lerpVelue, so the bar
+            // opens at the real split instead of growing from zero.
+            if (this.isFirst)
+            {
+                for (int num6 = 0; num6 < this.m_CampData.Count; num6++)
+                {
+                    float num7 = ((float)this.m_CampData[num6].ArrmyCount) / this.AllCount;
+                    this.m_CampData[num6].lerpVelue = num7;
+                }
+                this.isFirst = false;
+            }
+            for (int n = 0; n < this.m_CampData.Count; n++)
+            {
+                this.m_CampData[n].UiEntry.SetActive(true);
+                this.m_CampData[n].UiEntryInterval.SetActive(true);
+                this.m_CampDataFake[n].ArrmyCount = this.m_CampData[n].ArrmyCount;
+            }
+        }
+    }
+}
