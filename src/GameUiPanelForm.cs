@@ -358,7 +358,10 @@ namespace PrivoNix
                 }
             }
             // GiftKL is only assigned when GiftEff2 made a preview clone.
-            GiftKL.SetActive(false);
+            if (GiftKL != null)
+            {
+                GiftKL.SetActive(false);
+            }
 
         }
 
@@ -548,8 +551,6 @@ namespace PrivoNix
                 TBAudio a = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(1);
                 PlayUISound(a.AudioName);
             }
-            Close(true, false);
-            GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("SetPanel"), Constant.UIGroupNames.DefaultGroup, true);
         }
         /// <summary>
         /// 商店回调函数

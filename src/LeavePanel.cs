@@ -30,8 +30,7 @@ namespace PrivoNix
         public void Yes ()
         {
             Close(true,false);
-            // A new UIFightForm instance is used only to reach CloseInterface; it is not shown.
-            UIFightForm form = new UIFightForm();
+            UIFightForm form = FindObjectOfType<UIFightForm>();
             form.CloseInterface();
         }
 

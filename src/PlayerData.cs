@@ -191,7 +191,7 @@ namespace PrivoNix
             PlayerArmyAddSpeed = id;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.ArmyAddSpeed ", id);
+                GameEntry.Setting.SetInt("Player.ArmyAddSpeed", id);
             }
         }
         public void SetPlayerOutlineGold(int id, bool needsave = true)
@@ -199,7 +199,7 @@ namespace PrivoNix
             PlayerOutlineGold = id;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.OutlineGold ", id);
+                GameEntry.Setting.SetInt("Player.OutlineGold", id);
             }
         }
 

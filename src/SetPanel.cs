@@ -3,7 +3,6 @@ using GameFramework.Event;
 using GameFramework.Resource;
 using GameFramework.Sound;
 using MoreMountains.NiceVibrations;
-using OPS.GameScene;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGameFramework.Runtime;
 using GameFramework.Resource;
-using GameFramework.Localization;
 using GameFramework;
 using GameFramework.DataTable;
 using GameFramework.Event;

@@ -1,8 +1,6 @@
 using GameFramework.DataTable;
-using Leading.Net.Session;
 using MelneTec;
 using Newtonsoft.Json;
-using Pb.Cmd;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

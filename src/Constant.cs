@@ -1,0 +1,11 @@
+namespace PrivoNix
+{
+    public static class Constant
+    {
+        public static class UIGroupNames
+        {
+            public const string DefaultGroup = "Default";
+            public const string TipGroup = "Tip";
+        }
+    }
+}
