@@ -85,7 +85,7 @@ namespace PrivoNix.Example
             {
                 return;
             }
-            UIFormLogic form = words.Length > 1 && (words[0] == "click" || words[0] == "tap") ? Form(words[1]) : null;
+            UIFormLogic form = words.Length > 1 && (words[0] == "click" || words[0] == "tap" || words[0] == "type") ? Form(words[1]) : null;
             switch (words[0])
             {
                 case "wait":
@@ -100,8 +100,14 @@ namespace PrivoNix.Example
                     form.GetComponentsInChildren<Button>().Where(b => b.gameObject.name == words[2]).ElementAt(n).onClick.Invoke();
                     EngineHost.Step(FrameStep);
                     return;
+                case "type" when form != null && words.Length > 3:
+                    string[] path = words[2].Split('/', 2);
+                    Transform field = form.GetComponentsInChildren<Transform>(true).First(t => t.name == path[0]);
+                    (path.Length > 1 ? field.Find(path[1]) : field).GetComponent<InputField>().text = words[3];
+                    return;
                 case "click":
                 case "tap":
+                case "type":
                     Console.WriteLine("no open form " + (words.Length > 1 ? words[1] : ""));
                     return;
                 case "drag" when words.Length > 2:
