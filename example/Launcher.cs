@@ -26,7 +26,15 @@ namespace PrivoNix.Example
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                Run(line);
+                // Like Unity, an exception from a pressed button's handler is logged and the game goes on.
+                try
+                {
+                    Run(line);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(e.InnerException ?? e);
+                }
             }
         }
 
