@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using PrivoNix.Example;
 using Xunit;
 
 namespace PrivoNix.Tests
@@ -15,6 +17,22 @@ namespace PrivoNix.Tests
             Assert.Equal("200", menu.GoldText.text);
             Assert.Equal("1", menu.CheckPointText.text);
             Assert.Contains("[sound] play Assets/GameAssets/UI/UISounds/MenuMusic.wav on Scene", Output());
+        }
+
+        [Fact]
+        public void LoadingPanelClosesOnceTheMainUiWasSeenAndProgressReachedNineTenths()
+        {
+            Launcher.Boot(SaveFile);
+            LoadingPanel panel = Form<LoadingPanel>("LoadingPanel");
+            object sender = new object();
+            List<(float, bool)> seen = new List<(float, bool)>();
+            GameEntry.Event.Subscribe(LoadingUiEventArgs.EventId, (s, e) => { if (s == sender) seen.Add((panel.pro.value, panel.gameObject.activeSelf)); });
+            foreach ((float progress, bool mainUi) in new[] { (0.95f, false), (0.5f, true), (-1f, false), (0.9f, false), (0.3f, true) })
+            {
+                GameEntry.Event.Fire(sender, LoadingUiEventArgs.Create(progress, mainUi));
+            }
+            Launcher.Wait(Launcher.FrameStep);
+            Assert.Equal(new[] { (0.95f, true), (0.5f, true), (0.5f, true), (0.9f, false), (0.9f, false) }, seen.ToArray());
         }
     }
 }
