@@ -300,7 +300,8 @@ namespace PrivoNix
         /// <summary>
         /// Assumes shop rows are sorted by ascending LevelUnlock. The piece target is the gap
         /// between the unlock levels around Level: with rows 1, 5, 10 and Level 3 the target is 5 -
-        /// 1 = 4. Past the last row's unlock level none of this runs.
+        /// 1 = 4. Past the last row's unlock level no pieces are counted and it only returns to the
+        /// main UI.
         /// </summary>
         public void Leave1()
         {
@@ -430,6 +431,14 @@ namespace PrivoNix
                     MelneTec.AdManager.Instance.ShowFullScreenAd("10005", null);
                     MelneTec.AdManager.Instance.SendShowFullScreenAdEvent(MelneTec.FullScreenAdPoint.Win);
                 }
+            }
+            else
+            {
+                Close(true, false);
+                WriteCityData();
+                Game game_1 = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
+                game_1.OpenMainUI(true,true);
+                game_1.ResetCamera();
             }
 
         }
