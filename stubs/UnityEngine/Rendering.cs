@@ -66,12 +66,13 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    // A blank particle system plays once for `duration` seconds of game time from its creation.
-    public class ParticleSystem : Component
+    // A blank particle system plays once for `duration` seconds of game time each time its object becomes active.
+    public class ParticleSystem : Behaviour
     {
         [System.NonSerialized] float m_Start = Time.time;
         public float duration = 1f;
         public bool isStopped => Time.time >= m_Start + duration;
+        void OnEnable() => m_Start = Time.time;
     }
 
     public class Animator : Behaviour

@@ -96,16 +96,17 @@ namespace UnityEngine
             return go;
         }
 
-        // On a placeholder with no such component below, a blank one is added to the placeholder itself.
         public new T GetComponentInChildren<T>(bool includeInactive = false)
         {
             var found = GetComponentsInChildren<T>(includeInactive);
-            return found.Length > 0 ? found[0] : gameObject.m_Placeholder && gameObject.activeInHierarchy ? gameObject.GetComponent<T>() : default;
+            return found.Length > 0 ? found[0] : default;
         }
+        // On a placeholder with no such component below, a blank one is added to the placeholder itself.
         public new T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
             Collect(list, includeInactive);
+            if (list.Count == 0 && gameObject.m_Placeholder && gameObject.activeInHierarchy && gameObject.GetComponent<T>() is T t) list.Add(t);
             return list.ToArray();
         }
         void Collect<T>(List<T> list, bool includeInactive)
