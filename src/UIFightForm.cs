@@ -851,7 +851,7 @@ namespace PrivoNix
                 // The segment width is ContentWidth times the share. For example, a share of 0.25
                 // on a 400-wide bar gives 100.
                 this.m_CampDataFake[i].UiEntry.GetComponent<RectTransform>().sizeDelta = new Vector2(this.ContentWidth * this.m_CampDataFake[i].lerpVelue, this.Content.GetComponent<RectTransform>().sizeDelta.y);
-                if (this.m_CampDataFake[i].lerpVelue < 0.01f)
+                if (i > 0 && this.m_CampDataFake[i].lerpVelue < 0.01f)
                 {
                     this.m_CampDataFake[i].UiEntryInterval.GetComponent<RectTransform>().anchoredPosition = this.m_CampDataFake[i - 1].UiEntryInterval.GetComponent<RectTransform>().anchoredPosition;
                 }
