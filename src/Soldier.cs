@@ -128,7 +128,7 @@ namespace PrivoNix
             if (GameEntry.Setting.GetBool("Player.SoundEffect"))
             {
                 TBAudio dr1 = GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(12);
-                GameEntry.Sound.PlaySound(dr1.AudioName, "UI");
+                GameEntry.Sound.PlaySound(AssetUtility.GetUISoundAsset(dr1.AudioName), "UI");
             }
 
 
