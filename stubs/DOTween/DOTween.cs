@@ -24,11 +24,10 @@ public abstract class Tween
     internal void Goto(float time)
     {
         elapsed = Math.Min(time, duration);
+        done = time >= duration;
         Apply(elapsed);
         update?.Invoke();
-        if (time < duration) return;
-        done = true;
-        complete?.Invoke();
+        if (done) complete?.Invoke();
     }
 }
 
