@@ -168,7 +168,9 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             foreach (var go in EngineHost.All()) if (go.name == name && go.activeInHierarchy) return go;
-            return new GameObject(name) { m_Placeholder = true };
+            // A scene's root placeholder stands beside the earlier ones, not on them.
+            float x = 10f * EngineHost.s_Objects.Count(g => g.m_Placeholder && g.transform.parent == null);
+            return new GameObject(name) { m_Placeholder = true, transform = { localPosition = new Vector3(x, 0, 0) } };
         }
         public static GameObject FindGameObjectWithTag(string tag)
         {
