@@ -45,6 +45,7 @@ namespace UnityGameFramework.Runtime
         {
             if (m_Loaded.TryGetValue(assetName, out var asset)) return asset;
             var name = Path.GetFileNameWithoutExtension(assetName);
+            if (name.Length == 0) return null;
             switch (Path.GetExtension(assetName).ToLowerInvariant())
             {
                 case ".png":
