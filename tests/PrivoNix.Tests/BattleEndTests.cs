@@ -34,13 +34,14 @@ namespace PrivoNix.Tests
             return block.GetColor(Shader.PropertyToID("_Color"));
         }
 
+        // Stage 1001 holds cities 1-3, stage 1002 cities 4-8.
         private static void AssertFreshBoard(int stage, params int[] camps)
         {
             Assert.Equal(stage, Game.CurrentStageId);
             Assert.Equal(camps.Length, Game.cities.Count);
             for (int i = 0; i < camps.Length; i++)
             {
-                Assert.Equal(camps[i], City(i + 1).CampId);
+                Assert.Equal(camps[i], City(i + (stage == 1001 ? 1 : 4)).CampId);
             }
             Assert.Empty(Game.ArmiesList);
         }
@@ -72,14 +73,16 @@ namespace PrivoNix.Tests
             Assert.Null(Form<Winpanel>("WinPanel"));
             Assert.NotNull(Form<BoxGetPanel>("BoxGetPanel"));
             Assert.Equal(0, Setting("Player.Pieces"));
-            Assert.Contains("Soldier02", GameEntry.Setting.GetString("Player.Armys"));
+            Assert.Contains("City02", GameEntry.Setting.GetString("Player.Bulidings"));
             Assert.Equal("[{\"cityplanename\":\"City1\",\"CampId\":0},{\"cityplanename\":\"City2\",\"CampId\":0},{\"cityplanename\":\"City3\",\"CampId\":0}]",
                 GameEntry.Setting.GetString("Player.CityData"));
 
             Run("click BoxGetPanel Leave", "wait 1");
             Assert.Equal("2", Form<GameUiPanelForm>("GameUIPanel").CheckPointText.text);
             AssertFreshBoard(1002, 0, -1, -1, 1, 2);
-            // The cities taken before (ShowCityLast) follow a new player colour; the others do not.
+            // The cities taken before (ShowCityLast) wear the player's plane colour, and follow a new one.
+            ColorUtility.TryParseHtmlString("#" + GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(1).PlaneColor, out Color blue);
+            Assert.Equal(blue, Plane("City2"));
             Color city4 = Plane("City4");
             Game.RefreshOcppyCity(3);
             ColorUtility.TryParseHtmlString("#" + GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(3).PlaneColor, out Color green);
@@ -103,10 +106,10 @@ namespace PrivoNix.Tests
             Assert.NotNull(Form<Winpanel>("WinPanel"));
         }
 
-        // Pieces one short of the box; or a fifth win, past the shop's last unlock level (4).
+        // Pieces one short of the box; or a win past the shop's last unlock level (6).
         [Theory]
         [InlineData(-1, 1)]
-        [InlineData(0, 4)]
+        [InlineData(0, 6)]
         public void WinWithoutACompleteBoxGoesStraightToTheNextStage(int pieces, int level)
         {
             Boot();

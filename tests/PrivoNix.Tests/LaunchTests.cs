@@ -10,7 +10,7 @@ namespace PrivoNix.Tests
         public void LaunchOpensTheMainMenuWithFirstRunData()
         {
             Boot();
-            Assert.Equal(5, GameEntry.DataTable.GetDataTable<TBLevelMap>().Count);
+            Assert.Equal(8, GameEntry.DataTable.GetDataTable<TBLevelMap>().Count);
             Assert.Equal(1001, GameEntry.Setting.GetInt("Player.Stage"));
             Assert.Null(Form<LoadingPanel>("LoadingPanel"));
             GameUiPanelForm menu = Form<GameUiPanelForm>("GameUIPanel");
