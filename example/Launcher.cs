@@ -23,6 +23,11 @@ namespace PrivoNix.Example
         public static void Main(string[] args)
         {
             Boot(Path.Combine(AppContext.BaseDirectory, "save", "settings.json"));
+            // The phone shows the loading bar until the game is ready for a touch.
+            while (Form("LoadingPanel") != null && Time.time < 10)
+            {
+                EngineHost.Step(FrameStep);
+            }
             string line;
             while ((line = Console.ReadLine()) != null)
             {
