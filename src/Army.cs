@@ -120,8 +120,8 @@ namespace PrivoNix
         }
         public bool IsFinished()
         {
-            // _count only grows, so this also needs more than one soldier to have registered.
-            return IsSpawnOver && ArmyNum == 0 && _count > 1;
+            // _count only grows, so this also waits until every soldier requested has registered.
+            return IsSpawnOver && ArmyNum == 0 && _count >= _totalSpawn;
         }
 
         private void CheckCollision()

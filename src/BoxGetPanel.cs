@@ -86,6 +86,7 @@ namespace PrivoNix
              BarObj3.SetActive(false);
              Speed = 1f;
              IsOk = true;
+             tempSprite = null;
              int gold = GameEntry.Setting.GetInt("Player.Gold");     //当前金币
              PlayerLevel = GameEntry.Setting.GetInt("Player.Level");             //玩家当前等级
              m_Gold.text = gold.ToString();
@@ -161,8 +162,8 @@ namespace PrivoNix
 
 
 
-             // IsOk is reset on every open, so the loaded sprite is applied to the image once per
-             // opening rather than every frame.
+             // IsOk and the sprite are reset on every open, so this opening's sprite is applied to
+             // the image once, when it has loaded, rather than every frame.
              if (tempSprite != null && IsOk == true)
              {
                  ToolImage.GetComponent<Image>().sprite = null;

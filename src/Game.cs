@@ -390,9 +390,6 @@ namespace PrivoNix
                 if(cityData.CampId == 0)
                 {
                     cityData.ChangeCityMod(0);
-                    // Only the first player-owned city found is refreshed, because the method
-                    // returns inside the loop.
-                    return;
                 }
             }
         }

@@ -238,8 +238,9 @@ namespace PrivoNix
                 // The difference is taken on the packed MMddHHmm digits, not in minutes. Within
                 // one hour the numbers match minutes: 1158 to 1203 on the same day gives 45.
                 // Across an hour boundary they do not: 11:58 to 12:04 gives 1204 - 1158 = 46, not
-                // 6. Any result above 5 opens OutlinePanel.
-                if (int.Parse(time) - int.Parse(OutlineTime) > 5)
+                // 6. Any result above 5 opens OutlinePanel, and so does a stamp later in the year
+                // than now, which was written last year.
+                if (int.Parse(time) - int.Parse(OutlineTime) > 5 || int.Parse(time) < int.Parse(OutlineTime))
                 {
                     GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OutlinePanel"), Constant.UIGroupNames.TipGroup, false);
                 }
@@ -296,10 +297,10 @@ namespace PrivoNix
             // next open.
             AddRewark = null;
             Ima = null;
-            // This only runs when the piece count reached the section size. Pieces go back to 0
-            // and the last shop item whose LevelUnlock is at or below PlayerLevel is added as not
-            // yet unlocked.
-            if (PlayerPices == Level)
+            // This only runs when the piece count reached the size of a section (none past the last
+            // unlock level, where Level is not set). Pieces go back to 0 and the last shop item
+            // whose LevelUnlock is at or below PlayerLevel is added as not yet unlocked.
+            if (Level > 0 && PlayerPices == Level)
             {
                 PlayerPices = 0;
                 GameEntry.Setting.SetInt("Player.Pieces", PlayerPices);
@@ -813,7 +814,7 @@ namespace PrivoNix
             }
             else if (ret == 0)
             {
-                MelneTec.AdManager.Instance.SendLevelUpEvent(1, 0, PlayerOutline, PlayerOutline+1, 0);
+                MelneTec.AdManager.Instance.SendLevelUpEvent(1, 0, PlayerOutline, PlayerOutline, 0);
             }
             //ShowAdData
             var rewardAdData = new MelneTec.RewardAdParam

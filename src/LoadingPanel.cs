@@ -18,14 +18,17 @@ namespace PrivoNix
             base.OnInit(userData);
             DoFadeAction(0);
             gameObject.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-            // Subscribed in OnInit but removed in OnClose, so progress events only reach a panel
-            // instance that has not yet closed once.
-            GameEntry.Event.Subscribe(LoadingUiEventArgs.EventId, SetProVal);
         }
         protected override void OnOpen(object userData)
         {
             base.OnOpen(userData);
             pro.value = 0.1f;
+            // Subscribed on each open and removed in OnClose, with the latches cleared, so a
+            // reopened panel gets progress events and closes itself again.
+            mainUiOpen = false;
+            proVal = 0;
+            isClose = false;
+            GameEntry.Event.Subscribe(LoadingUiEventArgs.EventId, SetProVal);
         }
 
         private void SetProVal(object sender, GameFramework.Event.GameEventArgs args)

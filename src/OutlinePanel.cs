@@ -96,6 +96,7 @@ namespace PrivoNix
             GoldText.GetComponent<Text>().text = m_Gold.ToString();
 
             LostBtn.SetActive(false);
+            LostBtn.GetComponent<Button>().enabled = true;
             VideoBtn.GetComponent<Button>().enabled = true;
 
             // The stored time is read as two-digit month, day, hour and minute at offsets 0, 2, 4
@@ -111,9 +112,9 @@ namespace PrivoNix
             int nowToday = DateTime.Now.Day;
             int nowHour = DateTime.Now.Hour;
             int nowMinute = DateTime.Now.Minute;
-            // A later month or day, or a gap of 4 or more hours, pays a flat 4 hours of
-            // Slot3Value.
-            if (nowMonth > int.Parse(lastMonth) || nowToday > int.Parse(lastToday) || nowHour - int.Parse(lastHour) >= 4)  //睡了四个小时或睡觉之间天数不同按四个小时算
+            // Another month or day (a new year too), or a gap of 4 hours or more, pays a flat 4
+            // hours of Slot3Value.
+            if (nowMonth != int.Parse(lastMonth) || nowToday != int.Parse(lastToday) || nowHour * 60 + nowMinute - (int.Parse(lastHour) * 60 + int.Parse(lastMinute)) >= 240)  //睡了四个小时或睡觉之间天数不同按四个小时算
             {
                 timeText.text = "04H" + " : " + "00M" + " : " + "00S";
                 GameGold = upGrade.Slot3Value * 4;

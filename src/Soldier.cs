@@ -42,6 +42,8 @@ namespace PrivoNix
             // Registering here is what raises the army's soldier count.
             _data.Owner.AddSolider(this);
             _data.Speed = Speed;
+            // A reused soldier fans out again on its new march.
+            accumTime = 0;
 
             transform.position = new Vector3(transform.position.x, Height, transform.position.z);
             // Only the child model is turned to face the march.

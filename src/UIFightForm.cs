@@ -975,7 +975,7 @@ namespace PrivoNix
                 CampData item = new CampData();
                 if (pair3.Value.GetCityData().CampId == 0)
                 {
-                    this.Count++;
+                    this.Count = Math.Max(this.Count, 1);
                     item.CampID = 0;
                     item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
                     // The player's colour comes from settings here, but the bar entries below take
@@ -984,34 +984,34 @@ namespace PrivoNix
                 }
                 else if (pair3.Value.GetCityData().CampId == 1)
                 {
-                    this.Count++;
+                    this.Count = Math.Max(this.Count, 2);
                     item.CampID = 1;
                     item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
                 }
                 else if (pair3.Value.GetCityData().CampId == 2)
                 {
-                    this.Count++;
+                    this.Count = Math.Max(this.Count, 3);
                     item.CampID = 2;
                     item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
                 }
                 else if (pair3.Value.GetCityData().CampId == 3)
                 {
-                    this.Count++;
+                    this.Count = Math.Max(this.Count, 4);
                     item.CampID = 3;
                     item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
                 }
                 else if (pair3.Value.GetCityData().CampId == 4)
                 {
-                    this.Count++;
+                    this.Count = Math.Max(this.Count, 5);
                     item.CampID = 4;
                     item.ArrmyCount = pair3.Value.GetCityData().ArmyNum;
                 }
                 list.Add(item);
             }
             GameFramework.DataTable.IDataTable<TBPropColor> dataTable = GameEntry.DataTable.GetDataTable<TBPropColor>();
-            // Count is the number of cities in camps 0 to 4, not the number of camps. One bar
-            // entry is created per counted city, with CampID values 0 to Count-1, and troops are
-            // summed only into entries whose CampID matches.
+            // Count is one past the highest of camps 0 to 4 that owns a city. One bar entry is
+            // created per camp up to it, with CampID values 0 to Count-1, and troops are summed
+            // only into entries whose CampID matches.
             for (int i = 0; i < this.Count; i++)
             {
                 CampData item = new CampData();

@@ -36,6 +36,8 @@ namespace PrivoNix
         protected override void OnClose(bool isShutdown, object userData)
         {
             base.OnClose(isShutdown, userData);
+            // OnOpen adds the listener again, so a reopened form fires once per click.
+            startBtn.onClick.RemoveAllListeners();
         }
     }
 }

@@ -460,6 +460,8 @@ namespace PrivoNix
                 OutlineCity outlineCity = new OutlineCity();
                 outlineCity.cityplanename = citiesRoot;
                 outlineCity.CampId = city.Value.GetCityData().CampId;
+                // A city saved by an earlier win is replaced, not listed twice.
+                oucitys.RemoveAll(o => o.cityplanename == citiesRoot);
                 oucitys.Add(outlineCity);
             }
             string json = JsonConvert.SerializeObject(oucitys);

@@ -28,9 +28,9 @@ namespace MelneTec
         /// </summary>
         public static void sendUmEvent(string eventId, Dictionary<string, string> eventDict)
         {
-            // Adds the event id to the caller's own dictionary, so that dictionary is changed. Add
-            // throws if "eventId" is already a key.
-            eventDict.Add("eventId", eventId);
+            // The event id goes into a copy, so the caller's dictionary is left as it was.
+            eventDict = new Dictionary<string, string>(eventDict);
+            eventDict["eventId"] = eventId;
             callAndroidEvent(JsonMapper.ToJson(eventDict));
 
 

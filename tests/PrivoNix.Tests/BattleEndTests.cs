@@ -52,6 +52,8 @@ namespace PrivoNix.Tests
         public void WinRewardsTheStageAndLeavesForTheNextBoard(bool byAd, int gold)
         {
             Battle();
+            // Saved by an earlier win on this board: the new win replaces it.
+            GameEntry.Setting.SetString("Player.CityData", "[{\"cityplanename\":\"City2\",\"CampId\":1}]");
             Win();
             Assert.Null(Form<UIFightForm>("UIFight"));
             Assert.Equal("100", Form<Winpanel>("WinPanel").Gold.text);

@@ -54,9 +54,15 @@ namespace PrivoNix.Tests
         public void UIMainFormStartButtonStartsTheBattle()
         {
             Boot();
+            // Closed and opened again, the form announces one start a click.
             GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("UIMainForm"), Constant.UIGroupNames.DefaultGroup);
+            GameEntry.UI.CloseUIForm(Form<UIMainForm>("UIMainForm"));
+            GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("UIMainForm"), Constant.UIGroupNames.DefaultGroup);
+            int starts = 0;
+            GameEntry.Event.Subscribe(GameStartEventArgs.EventId, (s, e) => starts++);
             Run("tap UIMainForm startBtn");
             Launcher.Wait(2.2f);
+            Assert.Equal(1, starts);
             Assert.NotNull(Form<UIFightForm>("UIFight"));
             Assert.True(Game.cities[1].IsSpawn);
         }
@@ -78,9 +84,17 @@ namespace PrivoNix.Tests
             Assert.Equal((0, 5), (City(2).CampId, City(2).ArmyNum));
             Assert.Empty(Game.ArmiesList);
             int home = City(1).ArmyNum;
-            Run("drag 2 1");
-            Launcher.Wait(2);
+            Run("drag 2 1", "wait 0.7");
+            // The soldiers shown again for this march fan out before heading straight.
+            Vector3 a = Game.cities[2].transform.position, b = Game.cities[1].transform.position;
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Soldier>(), s => Math.Abs((b.x - a.x) * (s.transform.position.z - a.z) - (b.z - a.z) * (s.transform.position.x - a.x)) > new Vector2(b.x - a.x, b.z - a.z).magnitude);
+            Launcher.Wait(1.3f);
             Assert.Equal((0, home + 5), (City(2).ArmyNum, City(1).ArmyNum));
+            // A garrison of one marches, and its army ends when the soldier arrives.
+            City(2).ArmyNum = 1;
+            Run("drag 2 1", "wait 2");
+            Assert.Equal(0, City(2).ArmyNum);
+            Assert.Empty(Game.ArmiesList);
         }
 
         [Fact]

@@ -33,6 +33,14 @@ namespace PrivoNix.Tests
             }
             Launcher.Wait(Launcher.FrameStep);
             Assert.Equal(new[] { (0.95f, true), (0.5f, true), (0.5f, true), (0.9f, false), (0.9f, false) }, seen.ToArray());
+
+            // Opened again, the panel follows the progress anew and closes itself again.
+            GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("LoadingPanel"), Constant.UIGroupNames.TipGroup);
+            Assert.Same(panel, Form<LoadingPanel>("LoadingPanel"));
+            GameEntry.Event.Fire(sender, LoadingUiEventArgs.Create(0.95f, true));
+            Launcher.Wait(Launcher.FrameStep);
+            Assert.Equal(0.95f, panel.pro.value);
+            Assert.False(panel.gameObject.activeSelf);
         }
     }
 }

@@ -123,6 +123,11 @@ namespace PrivoNix.Tests
             Assert.Equal(200 + pay + shown, Gold);
             Assert.Equal(0, shown % pay);
             Assert.InRange(shown / pay, 2, 4);
+
+            // A stamp later in the calendar than now was written last year: four hours are paid.
+            GameEntry.Setting.SetString("Player.Outline", DateTime.Now.AddDays(1).AddHours(1).ToString("MMddHHmm"));
+            Boot();
+            Assert.Equal(pay.ToString(), Form<OutlinePanel>("OutlinePanel").GetGold2.text);
         }
 
         [Fact]

@@ -110,7 +110,10 @@ namespace PrivoNix.Tests
             Assert.Contains(Activity + "sendEvent({\"level\":\"3\",\"eventId\":\"Win\"})", log);
             Assert.Contains(Activity + "callJava(iphoneVibrate, 300)", log);
             Assert.Contains(Activity + "callJava(share, 1001)", log);
-            Assert.Throws<ArgumentException>(() => UmManager.sendUmEvent("Win", fields));
+            // The caller's dictionary is left as it was, so it serves the next event too.
+            Assert.Single(fields);
+            UmManager.sendUmEvent("Lose", fields);
+            Assert.Contains(Activity + "sendEvent({\"level\":\"3\",\"eventId\":\"Lose\"})", Output());
         }
     }
 }

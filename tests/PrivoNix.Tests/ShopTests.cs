@@ -65,6 +65,10 @@ namespace PrivoNix.Tests
             Assert.False(Items("Player.Bulidings").Single(i => i.Name == "City02").IsUnlock);
             Assert.Equal("City01", Get("Player.Buliding"));
             Assert.NotNull(Form<GameUiPanelForm>("GameUIPanel"));
+            // Opened again for the next level's item, the box shows that item.
+            GameEntry.Setting.SetInt("Player.Level", 3);
+            Run("click GameUIPanel GetGift", "wait 1");
+            Assert.Equal("Soldier02", Form<BoxGetPanel>("BoxGetPanel").ToolImage.GetComponent<Image>().sprite.name);
         }
 
         [Theory]
@@ -83,7 +87,10 @@ namespace PrivoNix.Tests
         {
             Boot();
             GameEntry.Setting.SetInt("Player.Level", 7);
+            // The menu opens past the last section: closing it grants no item.
+            Boot();
             Run("click GameUIPanel GetGift", "wait 1");
+            Assert.Single(Items("Player.ArmyColors"));
             BoxGetPanel box = Form<BoxGetPanel>("BoxGetPanel");
             Assert.True(box.VideoBtn.gameObject.activeSelf);
             Assert.DoesNotContain("Exception", Output());
