@@ -238,9 +238,9 @@ namespace PrivoNix
                 // The difference is taken on the packed MMddHHmm digits, not in minutes. Within
                 // one hour the numbers match minutes: 1158 to 1203 on the same day gives 45.
                 // Across an hour boundary they do not: 11:58 to 12:04 gives 1204 - 1158 = 46, not
-                // 6. Any result above 5 opens OutlinePanel, and so does a stamp later in the year
-                // than now, which was written last year.
-                if (int.Parse(time) - int.Parse(OutlineTime) > 5 || int.Parse(time) < int.Parse(OutlineTime))
+                // 6. Any result above 5 opens OutlinePanel, and so does a stamp dated later in the
+                // year than today, which was written last year.
+                if (int.Parse(time) - int.Parse(OutlineTime) > 5 || int.Parse(time) / 10000 < int.Parse(OutlineTime) / 10000)
                 {
                     GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OutlinePanel"), Constant.UIGroupNames.TipGroup, false);
                 }
