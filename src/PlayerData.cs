@@ -104,45 +104,45 @@ namespace PrivoNix
             }
         }
 
-        public void SetPlayerGold(int id, bool needsave = true)
+        public void SetPlayerGold(int gold, bool needsave = true)
         {
-            PlayerGold = id;
+            PlayerGold = gold;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.Gold", id);
+                GameEntry.Setting.SetInt("Player.Gold", gold);
             }
         }
-        public void SetPlayerLevel(int id, bool needsave = true)
+        public void SetPlayerLevel(int level, bool needsave = true)
         {
-            PlayerLevel = id;
+            PlayerLevel = level;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.Level", id);
+                GameEntry.Setting.SetInt("Player.Level", level);
             }
         }
-        public void SetPlayerBuilding(int id, bool needsave = true)
+        public void SetPlayerBuilding(int building, bool needsave = true)
         {
-            PlayerBuilding = id;
+            PlayerBuilding = building;
             if (needsave)
             {
                 // The key keeps the spelling "Buliding". Readers must use the same spelling.
-                GameEntry.Setting.SetInt("Player.Buliding", id);
+                GameEntry.Setting.SetInt("Player.Buliding", building);
             }
         }
-        public void SetPlayerArmy(int id, bool needsave = true)
+        public void SetPlayerArmy(int army, bool needsave = true)
         {
-            PlayerArmy = id;
+            PlayerArmy = army;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.Army", id);
+                GameEntry.Setting.SetInt("Player.Army", army);
             }
         }
-        public void SetPlayerArmyColor(int id, bool needsave = true)
+        public void SetPlayerArmyColor(int armyColor, bool needsave = true)
         {
-            PlayerArmyColor = id;
+            PlayerArmyColor = armyColor;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.ArmyColor", id);
+                GameEntry.Setting.SetInt("Player.ArmyColor", armyColor);
             }
         }
 
@@ -158,48 +158,48 @@ namespace PrivoNix
             }
         }
 
-        public void SetPlayerArmys(string id, bool needsave = true)
+        public void SetPlayerArmys(string list, bool needsave = true)
         {
-            mPlayerArmys = id;
+            mPlayerArmys = list;
             if (needsave)
             {
-                GameEntry.Setting.SetString("Player.Armys", id);
+                GameEntry.Setting.SetString("Player.Armys", list);
             }
         }
-        public void SetPlayerArmyColors(string id, bool needsave = true)
+        public void SetPlayerArmyColors(string list, bool needsave = true)
         {
-            mPlayerArmyColors = id;
+            mPlayerArmyColors = list;
             if (needsave)
             {
-                GameEntry.Setting.SetString("Player.ArmyColors", id);
+                GameEntry.Setting.SetString("Player.ArmyColors", list);
             }
         }
 
-        public void SetPlayerArmyCount(int id, bool needsave = true)
+        public void SetPlayerArmyCount(int armyCount, bool needsave = true)
         {
-            PlayerArmyCount = id;
+            PlayerArmyCount = armyCount;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.ArmyCounts", id);
+                GameEntry.Setting.SetInt("Player.ArmyCounts", armyCount);
             }
         }
         /// <summary>
         /// Takes an int but fills a float property. The saved value is an int.
         /// </summary>
-        public void SetPlayerArmysAddSpeed(int id, bool needsave = true)
+        public void SetPlayerArmysAddSpeed(int addSpeed, bool needsave = true)
         {
-            PlayerArmyAddSpeed = id;
+            PlayerArmyAddSpeed = addSpeed;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.ArmyAddSpeed", id);
+                GameEntry.Setting.SetInt("Player.ArmyAddSpeed", addSpeed);
             }
         }
-        public void SetPlayerOutlineGold(int id, bool needsave = true)
+        public void SetPlayerOutlineGold(int outlineGold, bool needsave = true)
         {
-            PlayerOutlineGold = id;
+            PlayerOutlineGold = outlineGold;
             if (needsave)
             {
-                GameEntry.Setting.SetInt("Player.OutlineGold", id);
+                GameEntry.Setting.SetInt("Player.OutlineGold", outlineGold);
             }
         }
 

@@ -38,8 +38,7 @@ namespace Assets.MelneTec
 
             Debug.Log("iphoneVibrate");
 
-            string ll = milliseconds.ToString();
-            callAndroidEvent("iphoneVibrate", ll);
+            callAndroidEvent("iphoneVibrate", milliseconds.ToString());
 
         }
 
