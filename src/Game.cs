@@ -106,7 +106,7 @@ namespace PrivoNix
         /// <summary>
         /// 是否第一次加载
         /// </summary>
-        private bool isFirst = false;
+        private bool hasSwitchedScene = false;
         /// <summary>
         /// 是否游戏结束
         /// </summary>
@@ -151,7 +151,7 @@ namespace PrivoNix
             _campSoldierLookDict = new Dictionary<int, string>();
             PlayerOccpys = new List<PlayerOccpy>();
             _needResetCity = false;
-            isFirst = false;
+            hasSwitchedScene = false;
             // 注册事件
             GameEntry.Event.Subscribe(LoadSceneSuccessEventArgs.EventId, OnLoadSceneSuccess);
             GameEntry.Event.Subscribe(LoadSceneFailureEventArgs.EventId, OnLoadSceneFailure);
@@ -166,8 +166,8 @@ namespace PrivoNix
 
             // Row 99999 of the colour table supplies the default plane colour. A failed parse
             // leaves defaultColor at its zero value.
-            TBPropColor playerColor = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(99999);
-            ColorUtility.TryParseHtmlString($"#{playerColor.PlaneColor}",out defaultColor);
+            TBPropColor defaultColorRow = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(99999);
+            ColorUtility.TryParseHtmlString($"#{defaultColorRow.PlaneColor}",out defaultColor);
             isChangeBgMusic = false;
             if (GameEntry.Setting.GetBool("Player.Music"))
             {
@@ -277,7 +277,7 @@ namespace PrivoNix
 
                 CleanCity();
 
-                bool canJump = true;
+                bool isSameScene = true;
                 // A different scene is loaded asynchronously, and OnLoadSceneSuccess rebuilds
                 // colours, looks and cities. This branch only rebuilds in place when the scene
                 // stays the same.
@@ -285,11 +285,11 @@ namespace PrivoNix
                 {
                     // 当前的场景不是正在展示的就加载要的场景
                     _needResetCity = false;
-                    canJump = false;
+                    isSameScene = false;
                     SwitchScene(dataRow.SceneName);
                     _currentSceneName = dataRow.SceneName;
                 }
-                if (canJump)
+                if (isSameScene)
                 {
                     // CleanUp emptied these dictionaries at the top of this method, so on the
                     // same-scene path they are always refilled here before cities are rebuilt.
@@ -432,10 +432,10 @@ namespace PrivoNix
             _removes.Clear();
             // Finished armies are collected first and removed after the loop, because removing
             // from ArmiesList while enumerating it would throw.
-            foreach (var expedi in ArmiesList)
+            foreach (var army in ArmiesList)
             {
-                expedi.Update(elapseSeconds, realElapseSeconds);
-                if (expedi.IsFinished()) _removes.Add(expedi);
+                army.Update(elapseSeconds, realElapseSeconds);
+                if (army.IsFinished()) _removes.Add(army);
             }
             foreach (var item in _removes)
             {
@@ -539,11 +539,11 @@ namespace PrivoNix
             PlayerOccpys.Clear();
             // The first scene load after Start keeps the saved city data. Every later scene switch
             // discards it.
-            if (GameEntry.Setting.HasSetting("Player.CityData")&&isFirst)
+            if (GameEntry.Setting.HasSetting("Player.CityData")&&hasSwitchedScene)
             {
                 GameEntry.Setting.RemoveSetting("Player.CityData");
             }
-            isFirst = true;
+            hasSwitchedScene = true;
             // Entities are hidden and every loaded scene is unloaded before the new one loads, so
             // only one level scene is present at a time.
             GameEntry.Entity.HideAllLoadingEntities();
@@ -686,7 +686,7 @@ namespace PrivoNix
         {
             PlayerColorId = int.Parse(GameEntry.Setting.GetString("Player.ArmyColor"));//玩家当前的颜色
             string[] slots = GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(CurrentStageId).AISlots.Split('|');
-            var AIColors = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(PlayerColorId);//获取AI的颜色
+            var playerColorRow = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(PlayerColorId);//获取AI的颜色
             
             // Camp 0 always maps to the player's chosen colour id, and AI camps follow from 1.
             _campColorDict.Add(0, PlayerColorId);//把玩家的颜色放在初始0
@@ -694,13 +694,13 @@ namespace PrivoNix
             // One colour is taken per AI slot from the player colour row's AIColor list, so that
             // list must have at least as many entries as AISlots or indexing throws.
             int aiCount = slots.Length;
-            var aiMaterlas = AIColors.AIColor.Split('|');
-            int colorCount = aiMaterlas.Length;
-            int index = 1;// 起始位置
+            var aiColorIds = playerColorRow.AIColor.Split('|');
+            int colorCount = aiColorIds.Length;
+            int campId = 1;// 起始位置
             for (int i = 0; i < aiCount; i++)
             {
-                _campColorDict.Add(index, int.Parse(aiMaterlas[i]));
-                index++;
+                _campColorDict.Add(campId, int.Parse(aiColorIds[i]));
+                campId++;
             }
         }
         /// <summary>
@@ -714,14 +714,14 @@ namespace PrivoNix
             var tbShop = GameEntry.DataTable.GetDataTable<TBShop>();
             IncreaseId = GameEntry.Setting.GetInt("Player.ArmyAddSpeed");//增量的ID
             AmryNumId = GameEntry.Setting.GetInt("Player.ArmyCounts");//兵数ID
-            string[] types = dr.ConfigType.Split('|');//所有城市ID
+            string[] cityIds = dr.ConfigType.Split('|');//所有城市ID
             string[] AIslot = dr.AISlots.Split('|');//AI种类
             string[] playerslot = dr.PlayerSlots.Split('|');
             string[] AITypes = dr.LevelAIType.Split('|');
             string[] AICityLook = dr.AICityLook.Split('|');
-            for (int i = 0; i < types.Length; i++)
+            for (int i = 0; i < cityIds.Length; i++)
             {
-                int cityId = int.Parse(types[i]);
+                int cityId = int.Parse(cityIds[i]);
                 TBLevelMap map = tbMap.GetDataRow(cityId);
                 var cityRoot = _levelRoot.Find(map.AIArmyLevel).transform;
                 // citiRoots is filled synchronously here, while cities fill only as
@@ -732,7 +732,7 @@ namespace PrivoNix
                 int campId = -1;//阵营ID
                 int soliderNum = dr.NeutralCityArmy;//士兵数量
                 //玩家初始城市
-                int index = GetIndex(playerslot, types[i]);//获取此城市是否为初始城市
+                int index = GetIndex(playerslot, cityIds[i]);//获取此城市是否为初始城市
                 if (index > 0)
                 {
                     campId = 0;
@@ -754,7 +754,7 @@ namespace PrivoNix
                 else
                 {
                     //电脑初始城市
-                    index = GetIndex(AIslot, types[i]);
+                    index = GetIndex(AIslot, cityIds[i]);
                     if (index > 0)
                     {
                         campId = index;
@@ -924,8 +924,8 @@ namespace PrivoNix
             //摄像机
             var dr = GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(CurrentStageId);
             _targetCamera = GameObject.Find(dr.Camera).transform;
-            var cam1 = _currentCamera.gameObject.GetComponent<Camera>();
-            var cam2 = _targetCamera.gameObject.GetComponent<Camera>();
+            var currentCam = _currentCamera.gameObject.GetComponent<Camera>();
+            var targetCam = _targetCamera.gameObject.GetComponent<Camera>();
             // Position and rotation snap at once to the level camera; only the field of view is
             // tweened.
             _currentCamera.localPosition = _targetCamera.localPosition;
@@ -933,7 +933,7 @@ namespace PrivoNix
             // The battle switches to BS_RUNING only after the 2-second field-of-view tween
             // completes. Until then Update does nothing, cities do not spawn and the AI stays
             // idle.
-            cam1.DOFieldOfView(cam2.fieldOfView, 2).OnComplete(() =>
+            currentCam.DOFieldOfView(targetCam.fieldOfView, 2).OnComplete(() =>
             {
                 _status = BattleStatus.BS_RUNING;
                 StartSpawn();     // 城市开始生成士兵
@@ -954,19 +954,19 @@ namespace PrivoNix
         /// <param name="e"></param>
         private void OnFight(object sender, GameFramework.Event.GameEventArgs e)
         {
-            StartFightEventArgs gsea = (StartFightEventArgs)e;
+            StartFightEventArgs ne = (StartFightEventArgs)e;
             // An army already marching from the same city to the same target that is still
             // spawning absorbs the new order, so no duplicate is created. Armies from that city
             // heading elsewhere are told to stop spawning.
             foreach (var item in ArmiesList)
             {
-                if (item.fromCityId == gsea.FromCity)
+                if (item.fromCityId == ne.FromCity)
                 {
-                    if (item.toCityId == gsea.ToCity)
+                    if (item.toCityId == ne.ToCity)
                     {
                         if (!item.IsSpawnOver)
                             return;
-                    }else if (item.toCityId != gsea.ToCity)
+                    }else if (item.toCityId != ne.ToCity)
                     {
                         item.IsSpawnOver = true;
                     }
@@ -975,7 +975,7 @@ namespace PrivoNix
             Army expedition = new Army();
             // Expedition ids come from a static counter, so they keep increasing across levels and
             // never reset within the process.
-            expedition.Init(s_generateExpeditionId++, gsea.FromCity, gsea.ToCity, gsea.CampId);
+            expedition.Init(s_generateExpeditionId++, ne.FromCity, ne.ToCity, ne.CampId);
 
             ArmiesList.Add(expedition);
         }
@@ -986,10 +986,10 @@ namespace PrivoNix
         /// <param name="e"></param>
         private void OnShowEntities(object sender, GameFramework.Event.GameEventArgs e)
         {
-            ShowEntitySuccessEventArgs gsea = (ShowEntitySuccessEventArgs)e;
+            ShowEntitySuccessEventArgs ne = (ShowEntitySuccessEventArgs)e;
             // This event fires for every entity, so anything that is not a City is ignored.
-            if (gsea.EntityLogicType != typeof(City)) return;
-            City item = gsea.Entity.Logic as City;
+            if (ne.EntityLogicType != typeof(City)) return;
+            City item = ne.Entity.Logic as City;
             cities.Add(item.GetCityData().CityId, item);
             // Distances are computed only once every city in citiRoots has been shown. Computing
             // them earlier would miss cities that have not spawned yet.
@@ -1023,9 +1023,7 @@ namespace PrivoNix
             if (GameEntry.Setting.HasSetting("Player.CityData"))
             {
                 string jsonstr = GameEntry.Setting.GetString("Player.CityData");
-                List<OutlineCity> outlineCities = new List<OutlineCity>();
-
-                outlineCities = JsonConvert.DeserializeObject<List<OutlineCity>>(jsonstr);
+                List<OutlineCity> outlineCities = JsonConvert.DeserializeObject<List<OutlineCity>>(jsonstr);
                 var placecity = GameEntry.Setting.GetString("Player.Buliding");
                 var table = GameEntry.DataTable.GetDataTable<TBPropColor>();
                 Debug.Log("刷新城市1");
@@ -1039,8 +1037,7 @@ namespace PrivoNix
                     GameObject plane = planeobj.transform.Find("Plane").gameObject;
 
                     MeshRenderer cityPlane = plane.GetComponent<MeshRenderer>();
-                    string color = "";
-                    color = table.GetDataRow(int.Parse(GameEntry.Setting.GetString("Player.ArmyColor"))).PlaneColor;
+                    string color = table.GetDataRow(int.Parse(GameEntry.Setting.GetString("Player.ArmyColor"))).PlaneColor;
                     playerOccpy.CampID = outlineCities[i].CampId;
                     PlayerOccpys.Add(playerOccpy);
                     int index = 0;
