@@ -97,13 +97,13 @@ namespace PrivoNix
             var distDict = city.GetDistOfCities();
             // A later match overwrites an earlier one, so the last enumerated city of each kind
             // wins. An unowned city (camp -1) is preferred over an enemy city.
-            foreach (var dict in distDict)
+            foreach (var cityDist in distDict)
             {
-                var data = dict.Key.GetCityData();
+                var data = cityDist.Key.GetCityData();
                 if (data.CampId == -1)
-                    emptyCity = dict.Key;
+                    emptyCity = cityDist.Key;
                 if (data.CampId >= 0 && data.CampId != city.GetCityData().CampId)
-                    enemyCity = dict.Key;
+                    enemyCity = cityDist.Key;
             }
 
             if (emptyCity != null) return emptyCity;
@@ -150,18 +150,18 @@ namespace PrivoNix
             {
                 _finishDict[ee.FromCity] = true;
             }
-            bool b = true;
-            foreach (var dichy in _finishDict)
+            bool allFinished = true;
+            foreach (var finish in _finishDict)
             {
-                if (!dichy.Value)
+                if (!finish.Value)
                 {
-                    b = false;
+                    allFinished = false;
                     break;
                 }
             }
 
             // AS_END is acted on by the next OnUpdate, which returns to IdleState.
-            if (b)
+            if (allFinished)
                 _status = AttackStatus.AS_END;
         }
 

@@ -91,22 +91,22 @@ namespace PrivoNix
             if (city == null) return null;
 
             var distDict = city.GetDistOfCities();
-            foreach (var dict in distDict)
+            foreach (var cityDist in distDict)
             {
-                var data = dict.Key.GetCityData();
+                var data = cityDist.Key.GetCityData();
                 if (data.CampId == -1)
-                    emptyCity = dict.Key;
+                    emptyCity = cityDist.Key;
                 if (data.CampId >= 0 && data.CampId != city.GetCityData().CampId)
-                    enemyCity = dict.Key;
+                    enemyCity = cityDist.Key;
             }
 
             if (emptyCity != null) return emptyCity;
 
-            foreach (var dict in distDict)
+            foreach (var cityDist in distDict)
             {
-                if (dict.Key.GetCityData().CampId != city.GetCityData().CampId)
+                if (cityDist.Key.GetCityData().CampId != city.GetCityData().CampId)
                 {
-                    emptyCity = dict.Key;
+                    emptyCity = cityDist.Key;
                 }
             }
 
@@ -122,8 +122,7 @@ namespace PrivoNix
                 // The int overload excludes its upper bound, so the index stays within 0 to Count
                 // - 1.
                 int index = UnityEngine.Random.Range(0, tmpList.Count);
-                var rdcity = tmpList[index];
-                return rdcity;
+                return tmpList[index];
             }
 
             // Reached only when the strongest city is the camp's only city. The result is the last
@@ -170,17 +169,17 @@ namespace PrivoNix
             {
                 _finishDict[ee.FromCity] = true;
             }
-            bool b = true;
-            foreach (var dichy in _finishDict)
+            bool allFinished = true;
+            foreach (var finish in _finishDict)
             {
-                if (!dichy.Value)
+                if (!finish.Value)
                 {
-                    b = false;
+                    allFinished = false;
                     break;
                 }
             }
 
-            if (b)
+            if (allFinished)
                 _status = AttackStatus.AS_END;
         }
 

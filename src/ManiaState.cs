@@ -90,17 +90,17 @@ namespace PrivoNix
             // 12 is chosen. On a tie, the first is kept, and null is returned if none is weaker.
             int minSoldierNum = city.GetCityData().ArmyNum;
             var distDict = city.GetDistOfCities();
-            foreach (var dict in distDict)
+            foreach (var cityDist in distDict)
             {
                 // Any other camp counts, including unowned cities (camp -1).
-                if (dict.Key.GetCityData().CampId != city.GetCityData().CampId)
+                if (cityDist.Key.GetCityData().CampId != city.GetCityData().CampId)
                 {
-                    var cityData = dict.Key.GetCityData();
+                    var cityData = cityDist.Key.GetCityData();
                     int num = cityData.ArmyNum;
                     if (num < minSoldierNum)
                     {
                         minSoldierNum = num;
-                        targetCity = dict.Key;
+                        targetCity = cityDist.Key;
                     }
                 }
             }
@@ -148,17 +148,17 @@ namespace PrivoNix
             {
                 _finishDict[ee.FromCity] = true;
             }
-            bool b = true;
-            foreach (var dichy in _finishDict)
+            bool allFinished = true;
+            foreach (var finish in _finishDict)
             {
-                if (!dichy.Value)
+                if (!finish.Value)
                 {
-                    b = false;
+                    allFinished = false;
                     break;
                 }
             }
 
-            if (b)
+            if (allFinished)
                 _status = AttackStatus.AS_END;
         }
 
