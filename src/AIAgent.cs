@@ -46,11 +46,11 @@ namespace PrivoNix
         public void Init(int id, int campId)
         {
             var table = GameEntry.DataTable.GetDataTable<TBAI>();
-            TBAI temp = table.GetDataRow(id);
+            TBAI aiRow = table.GetDataRow(id);
             // The table stores cooldown in milliseconds and the out-percent as a whole percent.
             // For example, 1500 becomes 1.5 seconds and 60 becomes 0.6.
-            _data = new AIAgentData { Id = id, Type = temp.LevelAIType, Cooldown = temp.LevelAICooldown / 1000f,
-                Percent= temp.LevelAIOutPercent / 100f, CampId = campId
+            _data = new AIAgentData { Id = id, Type = aiRow.LevelAIType, Cooldown = aiRow.LevelAICooldown / 1000f,
+                Percent= aiRow.LevelAIOutPercent / 100f, CampId = campId
             };
 
             var states = new FsmState<AIAgent>[stateNames.Length];

@@ -35,7 +35,7 @@ namespace PrivoNix
 
         private void DoNextStep(IFsm<AIAgent> fsm)
         {
-            Action<int> FuncType = (type) =>
+            Action<int> changeToType = (type) =>
             {
                 switch (type)
                 {
@@ -56,14 +56,14 @@ namespace PrivoNix
             // the three at random on each cooldown.
             if (data.Type >= (int)AIType.AT_ATTACK && data.Type <= (int)AIType.AT_MANIAC)
             {
-                FuncType((int)data.Type);
+                changeToType(data.Type);
                 return;
             }
 
             // The int overload excludes its upper bound, hence the + 1 so that maniac can be
             // drawn.
-            int n = UnityEngine.Random.Range((int)AIType.AT_ATTACK, (int)AIType.AT_MANIAC + 1);
-            FuncType(n);
+            int randomType = UnityEngine.Random.Range((int)AIType.AT_ATTACK, (int)AIType.AT_MANIAC + 1);
+            changeToType(randomType);
         }
         protected override void OnLeave(IFsm<AIAgent> fsm, bool isShutdown)
         {
