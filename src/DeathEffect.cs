@@ -27,9 +27,9 @@ namespace PrivoNix
         {
             base.OnShow(userData);
             _data = (EffectData)userData;
-            ParticleSystem[] child = this.gameObject.GetComponentsInChildren<ParticleSystem>();
-            if (child.Length > 0)
-                particles.AddRange(child);
+            ParticleSystem[] childParticles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
+            if (childParticles.Length > 0)
+                particles.AddRange(childParticles);
         }
         protected override void OnUpdate(float elapseSeconds, float realElapseSeconds)
         {
