@@ -23,9 +23,9 @@ namespace PrivoNix
 
         public static BattleOverEventArgs Create(bool isWin)
         {
-            BattleOverEventArgs dsea = ReferencePool.Acquire<BattleOverEventArgs>();
-            dsea.IsWin = isWin;
-            return dsea;
+            BattleOverEventArgs battleOverEventArgs = ReferencePool.Acquire<BattleOverEventArgs>();
+            battleOverEventArgs.IsWin = isWin;
+            return battleOverEventArgs;
         }
 
         public override void Clear()

@@ -39,11 +39,11 @@ namespace PrivoNix
         {
             // All three fields are overwritten on each Create, so the values left behind by the
             // last use never reach a handler.
-            DstroyArmyEventArgs startFightEventArgs = ReferencePool.Acquire<DstroyArmyEventArgs>();
-            startFightEventArgs.FromCity = fromCityId;
-            startFightEventArgs.ToCity = toCityId;
-            startFightEventArgs.CampId = campId;
-            return startFightEventArgs;
+            DstroyArmyEventArgs dstroyArmyEventArgs = ReferencePool.Acquire<DstroyArmyEventArgs>();
+            dstroyArmyEventArgs.FromCity = fromCityId;
+            dstroyArmyEventArgs.ToCity = toCityId;
+            dstroyArmyEventArgs.CampId = campId;
+            return dstroyArmyEventArgs;
         }
 
         public override void Clear()
