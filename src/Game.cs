@@ -695,7 +695,6 @@ namespace PrivoNix
             // list must have at least as many entries as AISlots or indexing throws.
             int aiCount = slots.Length;
             var aiColorIds = playerColorRow.AIColor.Split('|');
-            int colorCount = aiColorIds.Length;
             int campId = 1;// 起始位置
             for (int i = 0; i < aiCount; i++)
             {
@@ -901,7 +900,6 @@ namespace PrivoNix
         /// <param name="e"></param>
         private void OnBattleStart(object sender, GameFramework.Event.GameEventArgs e)
         {
-            GameStartEventArgs gsea = (GameStartEventArgs)e;
             _status = BattleStatus.BS_START;
             //初始化色相
             if (_campColorDict.Count <= 0)
@@ -1024,10 +1022,8 @@ namespace PrivoNix
             {
                 string jsonstr = GameEntry.Setting.GetString("Player.CityData");
                 List<OutlineCity> outlineCities = JsonConvert.DeserializeObject<List<OutlineCity>>(jsonstr);
-                var placecity = GameEntry.Setting.GetString("Player.Buliding");
                 var table = GameEntry.DataTable.GetDataTable<TBPropColor>();
                 Debug.Log("刷新城市1");
-                Quaternion rotate = Quaternion.Euler(new Vector3(0, 0f, 0));
                 for (int i = 0; i < outlineCities.Count; i++)
                 {
                     var planeobj = GameObject.FindGameObjectWithTag("LevelRoot").transform.Find(outlineCities[i].cityplanename);

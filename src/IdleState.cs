@@ -23,7 +23,6 @@ namespace PrivoNix
         protected override void OnUpdate(IFsm<AIAgent> fsm, float elapseSeconds, float realElapseSeconds)
         {
             accumTime += elapseSeconds;
-            var data = fsm.Owner.GetData();
             // Cooldown is in seconds, and a cooldown of 0 fires on every update.
             if (accumTime >= fsm.Owner.GetData().Cooldown)
             {
