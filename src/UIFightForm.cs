@@ -51,7 +51,7 @@ namespace PrivoNix
         private float Distance;
         public GameObject Hand;
         private Game game;
-        private float Const;
+        private float HitRadius;
         private Camera m_Camera;
         private float time;
         public GameObject LeavePa;
@@ -61,30 +61,30 @@ namespace PrivoNix
         private bool _isDraging;
         private List<City> _from;
         private City _to;
-        private bool IsNew;
+        private bool IsAddReady;
         private bool IsStartRem;
         private bool IsStartAdd;
-        private bool IsNew1;
+        private bool IsAddAllowed;
         private bool isDel;
         private bool IsNext;
         private bool IsOK;
         private float Addtime;
         private float delTime;
-        private Vector2 v2;
-        private Vector2 v3;
-        private Vector2 V4;
-        private Arrow m_Aw;
+        private Vector2 hoverPos;
+        private Vector2 removePos;
+        private Vector2 targetPos;
+        private Arrow m_AddedArrow;
         private ChooseCity _chooseCity;
 
         public UIFightForm()
         {
-            this.IsNew1 = true;
+            this.IsAddAllowed = true;
             this.IsNext = true;
             this.IsOK = true;
-            this.v2 = Vector2.zero;
-            this.v3 = Vector2.zero;
-            this.V4 = Vector2.zero;
-            this.m_Aw = new Arrow();
+            this.hoverPos = Vector2.zero;
+            this.removePos = Vector2.zero;
+            this.targetPos = Vector2.zero;
+            this.m_AddedArrow = new Arrow();
         }
 
         public void AddShow()
@@ -254,7 +254,7 @@ namespace PrivoNix
             this.m_ArmyObjUi = new List<ArmyObjUi>();
             // Row 5 holds the drag hit radius as text, so a non-numeric value throws here.
             TBConst dataRow = GameEntry.DataTable.GetDataTable<TBConst>().GetDataRow(5);
-            this.Const = float.Parse(dataRow.ConfigValue);
+            this.HitRadius = float.Parse(dataRow.ConfigValue);
         }
 
         protected override void OnOpen(object userData)
@@ -267,7 +267,7 @@ namespace PrivoNix
             base.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
             this.LeavePa.SetActive(false);
             this.LeavePa.transform.SetAsLastSibling();
-            this.V4 = Vector2.zero;
+            this.targetPos = Vector2.zero;
             int @int = GameEntry.Setting.GetInt("Player.Stage");
             TBLevel dataRow = GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(@int);
             this.upperLimit = dataRow.CityArmyMax;
@@ -369,9 +369,9 @@ namespace PrivoNix
             {
                 if (!this._isDraging)
                 {
-                    // Const is the hit radius in screen pixels, read from TBConst row 5 in OnInit.
+                    // HitRadius is the hit radius in screen pixels, read from TBConst row 5 in OnInit.
                     // Only player cities can start a drag.
-                    if (((pair2.Value - eventData.position).magnitude < this.Const) && (pair2.Key.GetCityData().CampId == 0))
+                    if (((pair2.Value - eventData.position).magnitude < this.HitRadius) && (pair2.Key.GetCityData().CampId == 0))
                     {
                         this._from.Add(pair2.Key);
                         this._isDraging = true;
@@ -423,7 +423,7 @@ namespace PrivoNix
                 this.IsNext = true;
                 foreach (KeyValuePair<City, Vector2> pair in this._allCityScreenPosUI)
                 {
-                    if (this._isDraging && ((pair.Value - eventData.position).magnitude < this.Const) && (pair.Key.GetCityData().CampId == 0))
+                    if (this._isDraging && ((pair.Value - eventData.position).magnitude < this.HitRadius) && (pair.Key.GetCityData().CampId == 0))
                     {
                         this.IsStartAdd = true;
                         this.isDel = false;
@@ -439,13 +439,13 @@ namespace PrivoNix
                                 if (this.m_Arrow.Count > 1)
                                 {
                                     this.isDel = true;
-                                    this.v3 = pair.Value;
+                                    this.removePos = pair.Value;
                                     if (this.IsStartRem)
                                     {
                                         // Only arrows marked IsDelete can be removed. The first
                                         // arrow from OnBeginDrag is marked at creation. Arrows
                                         // added mid-drag are marked only after the pointer leaves
-                                        // their radius (see the check on v2).
+                                        // their radius (see the check on hoverPos).
                                         if (this.m_Arrow[i].IsDelete)
                                         {
                                             UnityEngine.Object.Destroy(this.m_Arrow[i].arrow.gameObject);
@@ -455,8 +455,8 @@ namespace PrivoNix
                                             MMVibrationManager.Haptic(HapticTypes.Selection, false, false, null, -1);
                                         }
                                         // Blocks re-adding the city just removed until the pointer
-                                        // leaves its radius and the v3 check resets IsNew1.
-                                        this.IsNew1 = false;
+                                        // leaves its radius and the removePos check resets IsAddAllowed.
+                                        this.IsAddAllowed = false;
                                     }
                                 }
                                 this.IsNext = false;
@@ -464,8 +464,8 @@ namespace PrivoNix
                                 break;
                             }
                         }
-                        this.v2 = pair.Value;
-                        if (this.IsNew && this.IsNew1)
+                        this.hoverPos = pair.Value;
+                        if (this.IsAddReady && this.IsAddAllowed)
                         {
                             this._from.Add(pair.Key);
                             this._isDraging = true;
@@ -486,8 +486,8 @@ namespace PrivoNix
                             item.pos = pair.Key;
                             this.m_Arrow.Add(item);
                             pair.Key.transform.Find("City/Plane").gameObject.SetActive(true);
-                            this.m_Aw = item;
-                            this.IsNew = false;
+                            this.m_AddedArrow = item;
+                            this.IsAddReady = false;
                             this.IsStartAdd = false;
                             this.Addtime = 0f;
                             MMVibrationManager.Haptic(HapticTypes.Selection, false, false, null, -1);
@@ -497,18 +497,18 @@ namespace PrivoNix
                                 base.PlayUISound(dataRow.AudioName);
                             }
                         }
-                        this.V4 = pair.Value;
+                        this.targetPos = pair.Value;
                         this._chooseCity.choosecity = pair.Key;
                         this._chooseCity.pos = pair.Value;
                     }
-                    else if (this._isDraging && ((pair.Value - eventData.position).magnitude < this.Const) && (pair.Key.GetCityData().CampId != 0))
+                    else if (this._isDraging && ((pair.Value - eventData.position).magnitude < this.HitRadius) && (pair.Key.GetCityData().CampId != 0))
                     {
                         if (this._chooseCity.choosecity != null)
                         {
-                            // Const-20 gives hysteresis. The current target is kept while the
+                            // HitRadius-20 gives hysteresis. The current target is kept while the
                             // pointer stays well inside its radius, even if another city's radius
                             // overlaps.
-                            if ((this._chooseCity.pos - eventData.position).magnitude < (this.Const - 20f))
+                            if ((this._chooseCity.pos - eventData.position).magnitude < (this.HitRadius - 20f))
                             {
                                 this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(true);
                             }
@@ -518,7 +518,7 @@ namespace PrivoNix
                                 this._chooseCity.choosecity = pair.Key;
                                 this._chooseCity.pos = pair.Value;
                                 this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(true);
-                                this.V4 = pair.Value;
+                                this.targetPos = pair.Value;
                             }
                         }
                         else
@@ -526,14 +526,14 @@ namespace PrivoNix
                             this._chooseCity.choosecity = pair.Key;
                             this._chooseCity.pos = pair.Value;
                             this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(true);
-                            this.V4 = pair.Value;
+                            this.targetPos = pair.Value;
                         }
                     }
                     if (this._isDraging)
                     {
                         // The pointer is near some city, so the highlight clearing below is
                         // skipped.
-                        if ((pair.Value - eventData.position).magnitude < (this.Const - 20f))
+                        if ((pair.Value - eventData.position).magnitude < (this.HitRadius - 20f))
                         {
                             this.IsNext = false;
                         }
@@ -541,44 +541,44 @@ namespace PrivoNix
                 }
                 // Leaving the radius of the city last hovered cancels a pending add timer. It also
                 // makes the newest added arrow removable.
-                if (((this.v2 != Vector2.zero) && this._isDraging) && ((this.v2 - eventData.position).magnitude > this.Const))
+                if (((this.hoverPos != Vector2.zero) && this._isDraging) && ((this.hoverPos - eventData.position).magnitude > this.HitRadius))
                 {
-                    if (this.m_Aw != null)
+                    if (this.m_AddedArrow != null)
                     {
                         for (int j = 0; j < this.m_Arrow.Count; j++)
                         {
-                            if (this.m_Aw == this.m_Arrow[j])
+                            if (this.m_AddedArrow == this.m_Arrow[j])
                             {
                                 this.m_Arrow[j].IsDelete = true;
-                                this.m_Aw = new Arrow();
+                                this.m_AddedArrow = new Arrow();
                                 break;
                             }
                         }
                     }
                     this.IsStartAdd = false;
                     this.Addtime = 0f;
-                    this.IsNew = false;
-                    this.v2 = Vector2.zero;
+                    this.IsAddReady = false;
+                    this.hoverPos = Vector2.zero;
                 }
                 // Leaving the city whose removal was pending re-enables adding and resets the
                 // remove timer.
-                if (((this.v3 != Vector2.zero) && this._isDraging) && ((this.v3 - eventData.position).magnitude > this.Const))
+                if (((this.removePos != Vector2.zero) && this._isDraging) && ((this.removePos - eventData.position).magnitude > this.HitRadius))
                 {
-                    this.IsNew1 = true;
-                    this.v3 = Vector2.zero;
+                    this.IsAddAllowed = true;
+                    this.removePos = Vector2.zero;
                     this.IsStartRem = false;
                     this.isDel = false;
                     this.delTime = 0f;
                 }
                 // Leaving the current target's radius drops the target. The highlight is cleared
                 // only for non-player cities, since player cities keep their selected plane.
-                if (((this.V4 != Vector2.zero) && this._isDraging) && ((this.V4 - eventData.position).magnitude > this.Const))
+                if (((this.targetPos != Vector2.zero) && this._isDraging) && ((this.targetPos - eventData.position).magnitude > this.HitRadius))
                 {
                     if (this._chooseCity.choosecity.GetCityData().CampId != 0)
                     {
                         this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(false);
                     }
-                    this.V4 = Vector2.zero;
+                    this.targetPos = Vector2.zero;
                     this._chooseCity = null;
                     this._chooseCity = new ChooseCity();
                 }
@@ -682,7 +682,7 @@ namespace PrivoNix
                 this.IsOverHandMove = true;
             }
             this.UpdataUI();
-            // A pointer held over a new player city for more than 0.2 s arms IsNew. Only then does
+            // A pointer held over a new player city for more than 0.2 s arms IsAddReady. Only then does
             // OnDrag add that city as an extra source, so brushing past a city does not select it.
             if (this.IsStartAdd)
             {
@@ -690,7 +690,7 @@ namespace PrivoNix
                 this.isDel = false;
                 if (this.Addtime > 0.2f)
                 {
-                    this.IsNew = true;
+                    this.IsAddReady = true;
                     this.IsStartAdd = false;
                     this.Addtime = 0f;
                 }
@@ -715,7 +715,7 @@ namespace PrivoNix
                 {
                     if (!this._isDraging)
                     {
-                        if (((pair4.Value - new Vector2(Input.mousePosition.x, Input.mousePosition.y)).magnitude < this.Const) && (pair4.Key.GetCityData().CampId == 0))
+                        if (((pair4.Value - new Vector2(Input.mousePosition.x, Input.mousePosition.y)).magnitude < this.HitRadius) && (pair4.Key.GetCityData().CampId == 0))
                         {
                             pair4.Key.transform.gameObject.transform.Find("City/Plane").gameObject.SetActive(true);
                             this.isChoose = false;
@@ -737,7 +737,7 @@ namespace PrivoNix
                 {
                     if (!this._isDraging)
                     {
-                        if (((pair5.Value - new Vector2(Input.mousePosition.x, Input.mousePosition.y)).magnitude < this.Const) && (pair5.Key.GetCityData().CampId == 0))
+                        if (((pair5.Value - new Vector2(Input.mousePosition.x, Input.mousePosition.y)).magnitude < this.HitRadius) && (pair5.Key.GetCityData().CampId == 0))
                         {
                             pair5.Key.transform.gameObject.transform.Find("City/Plane").gameObject.SetActive(false);
                             break;
@@ -778,8 +778,8 @@ namespace PrivoNix
                 }
                 this.IsStartAdd = false;
                 this.Addtime = 0f;
-                this.IsNew = false;
-                this.v2 = Vector2.zero;
+                this.IsAddReady = false;
+                this.hoverPos = Vector2.zero;
                 foreach (KeyValuePair<City, Vector2> pair2 in this._allCityScreenPosUI)
                 {
                     pair2.Key.transform.gameObject.transform.Find("City/Plane").gameObject.SetActive(false);
