@@ -163,33 +163,32 @@ namespace PrivoNix
         {
             // Spawn gives null when the pool has nothing free. A new object is then instantiated
             // and registered so later spawns can reuse it.
-            CityInfoObject obj2 = this._objPool.Spawn();
-            Vector2 vector = this._allCityScreenPos[city];
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, vector, this.m_Camera, out Vector2 vector2);
-            GameObject obj3;
-            if (obj2 == null)
+            CityInfoObject pooled = this._objPool.Spawn();
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, this._allCityScreenPos[city], this.m_Camera, out Vector2 localPos);
+            GameObject cityLabel;
+            if (pooled == null)
             {
-                obj3 = UnityEngine.Object.Instantiate<GameObject>(this._cityPrefab);
-                this._objPool.Register(CityInfoObject.Create(obj3), true);
+                cityLabel = UnityEngine.Object.Instantiate<GameObject>(this._cityPrefab);
+                this._objPool.Register(CityInfoObject.Create(cityLabel), true);
             }
             else
             {
-                obj3 = obj2.Target as GameObject;
+                cityLabel = pooled.Target as GameObject;
             }
             // ArmyObjUi records which city each label follows so OnUpdate can reposition it.
             ArmyObjUi item = new ArmyObjUi
             {
-                Entity = obj3,
+                Entity = cityLabel,
                 city = city
             };
             this.m_ArmyObjUi.Add(item);
-            obj3.SetActive(true);
-            obj3.transform.SetParent(base.transform);
-            obj3.transform.localRotation = Quaternion.identity;
-            obj3.transform.localScale = Vector3.one;
+            cityLabel.SetActive(true);
+            cityLabel.transform.SetParent(base.transform);
+            cityLabel.transform.localRotation = Quaternion.identity;
+            cityLabel.transform.localScale = Vector3.one;
             // The city label is placed below the city's converted screen point.
-            obj3.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(vector2.x, vector2.y - 35f, 0f);
-            return new CityInfoItem(obj3, city.GetCityData());
+            cityLabel.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(localPos.x, localPos.y - 35f, 0f);
+            return new CityInfoItem(cityLabel, city.GetCityData());
         }
 
         protected override void OnClose(bool isShutdown, object userData)
@@ -268,8 +267,8 @@ namespace PrivoNix
             this.LeavePa.SetActive(false);
             this.LeavePa.transform.SetAsLastSibling();
             this.targetPos = Vector2.zero;
-            int @int = GameEntry.Setting.GetInt("Player.Stage");
-            TBLevel dataRow = GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(@int);
+            int stage = GameEntry.Setting.GetInt("Player.Stage");
+            TBLevel dataRow = GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(stage);
             this.upperLimit = dataRow.CityArmyMax;
             this._chooseCity = new ChooseCity();
             this.IsOK = true;
@@ -285,16 +284,16 @@ namespace PrivoNix
             this._currentCamera = GameObject.Find(data.Camera).GetComponent<Camera>();
             foreach (KeyValuePair<int, City> pair in this.game.cities)
             {
-                City key = pair.Value;
-                if (key != null)
+                City city = pair.Value;
+                if (city != null)
                 {
-                    Vector2 vector2 = RectTransformUtility.WorldToScreenPoint(this._currentCamera, key.transform.position);
+                    Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(this._currentCamera, city.transform.position);
                     // Screen points are shifted up 20 pixels. OnUpdate applies the same shift so
                     // both position maps agree.
-                    vector2 = new Vector2(vector2.x, vector2.y + 20f);
-                    this._allCityScreenPos.Add(key, vector2);
-                    this._allCityScreenPosUI.Add(key, vector2);
-                    CityInfoItem item = this.CreateCityInfoItem(key);
+                    screenPos = new Vector2(screenPos.x, screenPos.y + 20f);
+                    this._allCityScreenPos.Add(city, screenPos);
+                    this._allCityScreenPosUI.Add(city, screenPos);
+                    CityInfoItem item = this.CreateCityInfoItem(city);
                     this._cityItems.Add(item);
                 }
             }
@@ -305,13 +304,13 @@ namespace PrivoNix
             {
                 StopObj item = new StopObj();
                 item.Citys = pair2.Key;
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(base.GetComponent<RectTransform>(), pair2.Value, this.m_Camera, out Vector2 vector3);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(base.GetComponent<RectTransform>(), pair2.Value, this.m_Camera, out Vector2 localPos);
                 item.AddObj = UnityEngine.Object.Instantiate<GameObject>(this.JiaHao, base.transform);
-                item.AddObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(vector3.x + 50f, vector3.y + 50f);
+                item.AddObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(localPos.x + 50f, localPos.y + 50f);
                 item.AddObj.transform.localScale = Vector3.one;
                 item.AddObj.SetActive(false);
                 item.StopObjs = UnityEngine.Object.Instantiate<GameObject>(this.Stop, base.transform);
-                item.StopObjs.GetComponent<RectTransform>().anchoredPosition = new Vector2(vector3.x + 50f, vector3.y + 50f);
+                item.StopObjs.GetComponent<RectTransform>().anchoredPosition = new Vector2(localPos.x + 50f, localPos.y + 50f);
                 item.StopObjs.transform.localScale = Vector3.one;
                 item.StopObjs.SetActive(false);
                 this.m_StopObj.Add(item);
@@ -326,8 +325,8 @@ namespace PrivoNix
                         // Colours each city's mesh with its camp's table colour. Cities whose camp
                         // has no colour entry keep their material colour.
                         TBPropColor color = dataTable.GetDataRow(pair4.Value);
-                        ColorUtility.TryParseHtmlString("#" + color.CityColor, out Color color2);
-                        pair3.Value.transform.Find("City").GetComponent<MeshRenderer>().material.color = color2;
+                        ColorUtility.TryParseHtmlString("#" + color.CityColor, out Color cityColor);
+                        pair3.Value.transform.Find("City").GetComponent<MeshRenderer>().material.color = cityColor;
                         break;
                     }
                 }
@@ -375,19 +374,18 @@ namespace PrivoNix
                     {
                         this._from.Add(pair2.Key);
                         this._isDraging = true;
-                        GameObject obj2 = UnityEngine.Object.Instantiate<GameObject>(this._arraw);
-                        obj2.transform.SetParent(base.transform);
-                        obj2.transform.localScale = Vector3.one;
-                        obj2.SetActive(true);
-                        RectTransform component = obj2.GetComponent<RectTransform>();
-                        Vector2 vector = new Vector2();
-                        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair2.Value, this.m_Camera, out vector))
+                        GameObject arrowObj = UnityEngine.Object.Instantiate<GameObject>(this._arraw);
+                        arrowObj.transform.SetParent(base.transform);
+                        arrowObj.transform.localScale = Vector3.one;
+                        arrowObj.SetActive(true);
+                        RectTransform arrowRect = arrowObj.GetComponent<RectTransform>();
+                        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair2.Value, this.m_Camera, out Vector2 localPos))
                         {
-                            component.anchoredPosition3D = vector;
-                            component.rotation = Quaternion.identity;
+                            arrowRect.anchoredPosition3D = localPos;
+                            arrowRect.rotation = Quaternion.identity;
                         }
                         Arrow item = new Arrow();
-                        item.arrow = obj2;
+                        item.arrow = arrowObj;
                         item.IsDelete = true;
                         item.pos = pair2.Key;
                         this.m_Arrow.Add(item);
@@ -427,12 +425,12 @@ namespace PrivoNix
                     {
                         this.IsStartAdd = true;
                         this.isDel = false;
-                        RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair.Value, this.m_Camera, out Vector2 vector);
+                        RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair.Value, this.m_Camera, out Vector2 cityLocalPos);
                         for (int i = 0; i < this.m_Arrow.Count; i++)
                         {
                             // The arrow is matched by its anchored position, which equals the
                             // city's converted screen point set when the arrow was created.
-                            if (vector == this.m_Arrow[i].arrow.GetComponent<RectTransform>().anchoredPosition)
+                            if (cityLocalPos == this.m_Arrow[i].arrow.GetComponent<RectTransform>().anchoredPosition)
                             {
                                 // The last remaining arrow is never removed, so a drag always
                                 // keeps at least one source.
@@ -469,19 +467,18 @@ namespace PrivoNix
                         {
                             this._from.Add(pair.Key);
                             this._isDraging = true;
-                            GameObject obj2 = UnityEngine.Object.Instantiate<GameObject>(this._arraw);
-                            obj2.transform.SetParent(base.transform);
-                            obj2.transform.localScale = Vector3.one;
-                            obj2.SetActive(true);
-                            RectTransform component = obj2.GetComponent<RectTransform>();
-                            Vector2 vector2 = new Vector2();
-                            if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair.Value, this.m_Camera, out vector2))
+                            GameObject arrowObj = UnityEngine.Object.Instantiate<GameObject>(this._arraw);
+                            arrowObj.transform.SetParent(base.transform);
+                            arrowObj.transform.localScale = Vector3.one;
+                            arrowObj.SetActive(true);
+                            RectTransform arrowRect = arrowObj.GetComponent<RectTransform>();
+                            if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, pair.Value, this.m_Camera, out Vector2 localPos))
                             {
-                                component.anchoredPosition3D = vector2;
-                                component.rotation = Quaternion.identity;
+                                arrowRect.anchoredPosition3D = localPos;
+                                arrowRect.rotation = Quaternion.identity;
                             }
                             Arrow item = new Arrow();
-                            item.arrow = obj2;
+                            item.arrow = arrowObj;
                             item.IsDelete = false;
                             item.pos = pair.Key;
                             this.m_Arrow.Add(item);
@@ -579,7 +576,6 @@ namespace PrivoNix
                         this._chooseCity.choosecity.transform.Find("City/Plane").gameObject.SetActive(false);
                     }
                     this.targetPos = Vector2.zero;
-                    this._chooseCity = null;
                     this._chooseCity = new ChooseCity();
                 }
                 // When the pointer is over no city, every non-player highlight is cleared.
@@ -595,29 +591,28 @@ namespace PrivoNix
                 }
                 foreach (Arrow arrow in this.m_Arrow)
                 {
-                    RectTransform transform = arrow.arrow.GetComponent<RectTransform>();
-                    Vector2 vector3 = new Vector2();
+                    RectTransform arrowRect = arrow.arrow.GetComponent<RectTransform>();
                     // Every arrow is re-aimed and stretched from its own source city to the
                     // current pointer.
-                    if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, eventData.position, this.m_Camera, out vector3))
+                    if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this._rt, eventData.position, this.m_Camera, out Vector2 pointerPos))
                     {
-                        Vector2 vector4 = vector3 - transform.anchoredPosition;
-                        if (vector4 != Vector2.zero)
+                        Vector2 offset = pointerPos - arrowRect.anchoredPosition;
+                        if (offset != Vector2.zero)
                         {
                             // 57.29578 converts radians to degrees for the Z rotation. A zero
                             // vector is skipped because its direction is undefined.
-                            float z = Mathf.Atan2(vector4.y, vector4.x) * 57.29578f;
-                            transform.rotation = Quaternion.Euler(0f, 0f, z);
+                            float z = Mathf.Atan2(offset.y, offset.x) * 57.29578f;
+                            arrowRect.rotation = Quaternion.Euler(0f, 0f, z);
                         }
                         // The arrow length is snapped to whole 30-unit steps and rounds up only
                         // when the remainder exceeds 25. For example, a distance of 85 gives 60
                         // and a distance of 86 gives 90.
-                        int num3 = Mathf.FloorToInt(vector4.magnitude / 30f);
-                        if ((vector4.magnitude % 30f) > 25f)
+                        int steps = Mathf.FloorToInt(offset.magnitude / 30f);
+                        if ((offset.magnitude % 30f) > 25f)
                         {
-                            num3++;
+                            steps++;
                         }
-                        transform.sizeDelta = new Vector2((float)(30 * num3), transform.sizeDelta.y);
+                        arrowRect.sizeDelta = new Vector2(30 * steps, arrowRect.sizeDelta.y);
                     }
                 }
             }
@@ -828,7 +823,7 @@ namespace PrivoNix
             }
             for (int i = 0; i < this.m_CampDataFake.Count; i++)
             {
-                float num2 = ((float)this.m_CampDataFake[i].ArrmyCount) / this.AllCount;
+                float share = this.m_CampDataFake[i].ArrmyCount / this.AllCount;
                 if (i == 0)
                 {
                     this.m_CampDataFake[i].UiEntry.GetComponent<RectTransform>().anchoredPosition = new Vector2(this.Content.GetComponent<RectTransform>().anchoredPosition.x - (this.Content.GetComponent<RectTransform>().sizeDelta.x / 2f), this.Content.GetComponent<RectTransform>().anchoredPosition.y);
@@ -841,7 +836,7 @@ namespace PrivoNix
                 // ReflashUi adds each item to both lists. So this eases the shared value toward
                 // the target share. With factor deltaTime*5 at 60 fps (about 0.083), each frame
                 // closes roughly 8% of the remaining gap.
-                this.m_CampDataFake[i].lerpVelue = Mathf.Lerp(this.m_CampData[i].lerpVelue, num2, Time.deltaTime * 5f);
+                this.m_CampDataFake[i].lerpVelue = Mathf.Lerp(this.m_CampData[i].lerpVelue, share, Time.deltaTime * 5f);
                 // Snaps to exactly 1 once the value is within 0.001, so a camp holding everything
                 // fills the bar width completely.
                 if (this.m_CampDataFake[i].lerpVelue > 0.999f)
@@ -1029,9 +1024,9 @@ namespace PrivoNix
                         TBPropColor color = dataTable.GetDataRow(pair5.Value);
                         // The table stores colours without a leading "#", so one is prepended
                         // before parsing.
-                        ColorUtility.TryParseHtmlString("#" + color.PlaneColor, out Color color2);
+                        ColorUtility.TryParseHtmlString("#" + color.PlaneColor, out Color barColor);
                         item.ArrmyColor = color.PlaneColor.ToString();
-                        item.UiEntry.GetComponent<Image>().color = color2;
+                        item.UiEntry.GetComponent<Image>().color = barColor;
                         break;
                     }
                 }
@@ -1071,7 +1066,7 @@ namespace PrivoNix
         {
             foreach (KeyValuePair<City, Vector2> pair in this._allCityScreenPos)
             {
-                bool flag = false;
+                bool found = false;
                 if (pair.Key.GetCityData().CampId == 0)
                 {
                     // A player city below upperLimit (CityArmyMax of the stage) is marked as able
@@ -1096,13 +1091,13 @@ namespace PrivoNix
                                     {
                                         this.m_StopData[k].IsStop = false;
                                     }
-                                    flag = true;
+                                    found = true;
                                     break;
                                 }
                             }
                             // This is the first time the city is seen under the limit, so an entry
                             // is added for it.
-                            if (!flag)
+                            if (!found)
                             {
                                 StopData data2 = new StopData();
                                 data2.Citys = pair.Key;
@@ -1128,13 +1123,13 @@ namespace PrivoNix
                                 {
                                     this.m_StopData[m].IsStop = true;
                                 }
-                                flag = true;
+                                found = true;
                                 break;
                             }
                         }
                         // This is the first time the city is seen at the limit, so an entry is
                         // added for it.
-                        if (!flag)
+                        if (!found)
                         {
                             StopData data4 = new StopData();
                             data4.Citys = pair.Key;
@@ -1156,7 +1151,7 @@ namespace PrivoNix
                 this.m_CampData[i].ArrmyCount = 0;
             }
             this.AllCount = 0f;
-            int num2 = 0;
+            int unownedArmy = 0;
             foreach (KeyValuePair<int, City> pair in this.game.cities)
             {
                 for (int j = 0; j < this.m_CampData.Count; j++)
@@ -1164,15 +1159,15 @@ namespace PrivoNix
                     if (this.m_CampData[j].CampID == pair.Value.GetCityData().CampId)
                     {
                         this.m_CampData[j].ArrmyCount += pair.Value.GetCityData().ArmyNum;
-                        this.AllCount += (float)pair.Value.GetCityData().ArmyNum;
+                        this.AllCount += pair.Value.GetCityData().ArmyNum;
                     }
                 }
                 // Cities with a negative CampId have no bar entry. Their troops still go into
-                // AllCount through num2, so the visible segments sum to less than the full width
+                // AllCount through unownedArmy, so the visible segments sum to less than the full width
                 // while such cities hold troops.
                 if (pair.Value.GetCityData().CampId < 0)
                 {
-                    num2 += pair.Value.GetCityData().ArmyNum;
+                    unownedArmy += pair.Value.GetCityData().ArmyNum;
                 }
             }
             // Armies in transit are added to their camp's bar entry.
@@ -1180,11 +1175,11 @@ namespace PrivoNix
             {
                 for (int k = 0; k < this.game.ArmiesList.Count; k++)
                 {
-                    for (int num5 = 0; num5 < this.m_CampData.Count; num5++)
+                    for (int m = 0; m < this.m_CampData.Count; m++)
                     {
-                        if (this.game.ArmiesList[k].Camp == this.m_CampData[num5].CampID)
+                        if (this.game.ArmiesList[k].Camp == this.m_CampData[m].CampID)
                         {
-                            this.m_CampData[num5].ArrmyCount += this.game.ArmiesList[k].totalNum;
+                            this.m_CampData[m].ArrmyCount += this.game.ArmiesList[k].totalNum;
                         }
                     }
                     // Armies in transit always count toward the total, even when their camp has no
@@ -1192,15 +1187,14 @@ namespace PrivoNix
                     this.AllCount += this.game.ArmiesList[k].totalNum;
                 }
             }
-            this.AllCount += num2;
+            this.AllCount += unownedArmy;
             // On the first refresh the shares are written straight into lerpVelue, so the bar
             // opens at the real split instead of growing from zero.
             if (this.isFirst)
             {
-                for (int num6 = 0; num6 < this.m_CampData.Count; num6++)
+                for (int n = 0; n < this.m_CampData.Count; n++)
                 {
-                    float num7 = ((float)this.m_CampData[num6].ArrmyCount) / this.AllCount;
-                    this.m_CampData[num6].lerpVelue = num7;
+                    this.m_CampData[n].lerpVelue = this.m_CampData[n].ArrmyCount / this.AllCount;
                 }
                 this.isFirst = false;
             }
