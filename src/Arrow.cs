@@ -8,6 +8,6 @@ namespace PrivoNix
     {
         public GameObject arrow;
         public bool IsDelete;
-        public City pos;
+        public City city;
     }
 }

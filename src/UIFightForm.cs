@@ -387,7 +387,7 @@ namespace PrivoNix
                         Arrow item = new Arrow();
                         item.arrow = arrowObj;
                         item.IsDelete = true;
-                        item.pos = pair2.Key;
+                        item.city = pair2.Key;
                         this.m_Arrow.Add(item);
                         pair2.Key.transform.Find("City/Plane").gameObject.SetActive(true);
                         MMVibrationManager.Haptic(HapticTypes.Selection, false, false, null, -1);
@@ -480,7 +480,7 @@ namespace PrivoNix
                             Arrow item = new Arrow();
                             item.arrow = arrowObj;
                             item.IsDelete = false;
-                            item.pos = pair.Key;
+                            item.city = pair.Key;
                             this.m_Arrow.Add(item);
                             pair.Key.transform.Find("City/Plane").gameObject.SetActive(true);
                             this.m_AddedArrow = item;
@@ -746,7 +746,7 @@ namespace PrivoNix
             {
                 foreach (KeyValuePair<City, Vector2> pair6 in this._allCityScreenPos)
                 {
-                    if ((arrow.pos == pair6.Key) && (pair6.Key.GetCityData().CampId != 0))
+                    if ((arrow.city == pair6.Key) && (pair6.Key.GetCityData().CampId != 0))
                     {
                         UnityEngine.Object.Destroy(arrow.arrow.gameObject);
                         this.m_Arrow.Remove(arrow);
