@@ -40,12 +40,12 @@ namespace PrivoNix
             set
             {
                 // Writing ArmyNum drops the fraction: at 3.7, ArmyNum-- stores 2.
-                dot = value;
+                garrison = value;
             }
         }
         public float Increase;
         public int Limite;
-        private float dot;
+        private float garrison;
 
         public CityData(int entityId, int typeId) : base(entityId, typeId)
         {
@@ -53,7 +53,7 @@ namespace PrivoNix
 
         public int GetArmy()
         {
-            return Mathf.FloorToInt(dot);
+            return Mathf.FloorToInt(garrison);
         }
         /// <summary>
         /// хЗ║хЕ╡
@@ -64,7 +64,7 @@ namespace PrivoNix
             {
                 // With Increase 0.5, one whole soldier is added every two ticks. The garrison
                 // never grows past Limite here.
-                dot = Mathf.Clamp(dot + Increase, 0f, Limite);
+                garrison = Mathf.Clamp(garrison + Increase, 0f, Limite);
             }
         }
 
@@ -100,8 +100,8 @@ namespace PrivoNix
                 {
                     if (GameEntry.Setting.GetBool("Player.SoundEffect"))
                     {
-                        string defaultDictionaryAssetName = AssetUtility.GetUISoundAsset(GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(4).AudioName);
-                        GameEntry.Sound.PlaySound(defaultDictionaryAssetName, "UI");
+                        string soundAssetName = AssetUtility.GetUISoundAsset(GameEntry.DataTable.GetDataTable<TBAudio>().GetDataRow(4).AudioName);
+                        GameEntry.Sound.PlaySound(soundAssetName, "UI");
                     }
 
                 }
