@@ -178,15 +178,14 @@ namespace PrivoNix
 
         private void CalcHeight(float rate)
         {
-            Transform pla = cityRoot.Find("Plane");
-            Vector3 planeLoaclPos = pla.localPosition;
+            Transform plane = cityRoot.Find("Plane");
+            Vector3 planeLoaclPos = plane.localPosition;
             // Only owned cities rise. Height is MaxHeight times rate, so rate 0.4 gives 2.
             if (_data.CampId >= 0)
             {
                 float h = Mathf.Min(MaxHeight * rate, MaxHeight);
                 // Each tween lasts one CalcHeightInterval, matching how often OnUpdate calls this.
-                pla.DOLocalMoveY(h, CalcHeightInterval);
-                Vector3 localPos = this.transform.localPosition;
+                plane.DOLocalMoveY(h, CalcHeightInterval);
                 this.transform.DOLocalMoveY(h, CalcHeightInterval);
             }
             _lastRate = rate;
@@ -216,7 +215,7 @@ namespace PrivoNix
                     _data.Spawn();
                     // Subtracts one interval instead of resetting, so the remainder carries over
                     // to the next tick.
-                    _accumTime -= 1;
+                    _accumTime -= IncreaseInterval;
                 }
             }
             float rate = (float)_data.ArmyNum / _data.Limite;
