@@ -104,10 +104,10 @@ namespace PrivoNix
             tempGroup++;
             // Fan offsets for up to five soldiers. With _angle 10 they head off at 0, -10, 10, -20
             // and 20 degrees.
-            int[] num = new[] { 0, -1, 1, -2, 2 };
+            int[] fanSteps = new[] { 0, -1, 1, -2, 2 };
             for (int i = 0; i < count; ++i)
             {
-                float angle = num[i] * _angle;
+                float angle = fanSteps[i] * _angle;
                 Vector3 pos = _fromCity.transform.position;
                 Vector3 dir = Quaternion.AngleAxis(angle, Vector3.up) * _direction;
                 SoldierData data = new SoldierData(GameEntry.Entity.GenerateId(), 2) { Position = pos, MoveDir = dir, MoveDir1 = _direction, GoalCity = toCityId, ExpeditionIndex = Index, CampId = Camp, groupId = tempGroup };
@@ -154,13 +154,13 @@ namespace PrivoNix
             {
                 tos[j] = soldiersList[j].transform.localPosition;
             }
-            var calCCCJob = new CalacDestJob()
+            var job = new CalacDestJob()
             {
                 froms = froms,
                 tos = tos,
                 results = results
             };
-            var jobHandle = calCCCJob.Schedule(results.Length, 16);
+            var jobHandle = job.Schedule(results.Length, 16);
             jobHandle.Complete();
 
 
