@@ -53,12 +53,12 @@ namespace PrivoNix
             TBPropColor propColor = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(colorId);
             Color color;
             ColorUtility.TryParseHtmlString("#" + propColor.SoldierColor, out color);
-            MeshRenderer coor = this.gameObject.GetComponentInChildren<MeshRenderer>();
-            if (coor != null)
+            MeshRenderer meshRenderer = this.gameObject.GetComponentInChildren<MeshRenderer>();
+            if (meshRenderer != null)
             {
                 MaterialPropertyBlock props = new MaterialPropertyBlock();
                 props.SetColor(Shader.PropertyToID("_Color"), color);
-                coor.SetPropertyBlock(props, 0);
+                meshRenderer.SetPropertyBlock(props, 0);
 
 
             }
@@ -66,7 +66,6 @@ namespace PrivoNix
         protected override void OnUpdate(float elapseSeconds, float realElapseSeconds)
         {
             base.OnUpdate(elapseSeconds, realElapseSeconds);
-            Vector3 pos = this.transform.localPosition;
             City city = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame().GetCityById(_data.GoalCity);
             accumTime += elapseSeconds;
             Vector3 cityPos = city.transform.localPosition;
