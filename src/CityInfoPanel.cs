@@ -40,8 +40,7 @@ namespace PrivoNix
         {
             _gameObject = go;
             _data = data;
-            Transform temp = go.transform.Find("Num");
-            _numText = temp.gameObject.GetComponent<Text>();
+            _numText = go.transform.Find("Num").gameObject.GetComponent<Text>();
         }
         public void Update()
         {
