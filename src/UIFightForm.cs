@@ -599,9 +599,9 @@ namespace PrivoNix
                         Vector2 offset = pointerPos - arrowRect.anchoredPosition;
                         if (offset != Vector2.zero)
                         {
-                            // 57.29578 converts radians to degrees for the Z rotation. A zero
+                            // Rad2Deg converts radians to degrees for the Z rotation. A zero
                             // vector is skipped because its direction is undefined.
-                            float z = Mathf.Atan2(offset.y, offset.x) * 57.29578f;
+                            float z = Mathf.Atan2(offset.y, offset.x) * Mathf.Rad2Deg;
                             arrowRect.rotation = Quaternion.Euler(0f, 0f, z);
                         }
                         // The arrow length is snapped to whole 30-unit steps and rounds up only

@@ -122,6 +122,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Deg2Rad = MathF.PI / 180f;
+        public const float Rad2Deg = 57.29578f;
         public static float Abs(float f) => MathF.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
         public static float Min(float a, float b) => a < b ? a : b;
