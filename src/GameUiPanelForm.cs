@@ -77,13 +77,13 @@ namespace PrivoNix
         private int PlayerPices;
 
         //每副本奖励份数
-        private int Level;
+        private int PiecesPerSection;
         //城墙士兵等级上限
         private int UpGradeCount;
         //碎片集合
         private List<Image> AddRewark;
         //播放填充动画的碎片
-        private Image Ima;
+        private Image FillingPiece;
         
         /// <summary>
         /// Set on every open and cleared once RefreshData has run for that open.
@@ -296,11 +296,11 @@ namespace PrivoNix
             // The piece list and animated image are cleared here. RefreshData rebuilds them on the
             // next open.
             AddRewark = null;
-            Ima = null;
+            FillingPiece = null;
             // This only runs when the piece count reached the size of a section (none past the last
-            // unlock level, where Level is not set). Pieces go back to 0 and the last shop item
+            // unlock level, where PiecesPerSection is not set). Pieces go back to 0 and the last shop item
             // whose LevelUnlock is at or below PlayerLevel is added as not yet unlocked.
-            if (Level > 0 && PlayerPices == Level)
+            if (PiecesPerSection > 0 && PlayerPices == PiecesPerSection)
             {
                 PlayerPices = 0;
                 GameEntry.Setting.SetInt("Player.Pieces", PlayerPices);
@@ -377,7 +377,7 @@ namespace PrivoNix
                 IsOk = false;
                 RefreshData();
             }
-            // ImageAdd runs every frame but does nothing unless ReBar set Ima.
+            // ImageAdd runs every frame but does nothing unless ReBar set FillingPiece.
             ImageAdd();
             // Gold is read from settings every frame, so changes made by other panels or the test
             // tools show up without a refresh.
@@ -418,15 +418,15 @@ namespace PrivoNix
             AddRewark = new List<Image>();
             IsShop = false;
 
-            int SectionLen = 0;
-            int SectionSmall = 0;
+            int SectionEnd = 0;
+            int SectionStart = 0;
             var ShopDataTables = GameEntry.DataTable.GetDataTable<TBShop>().GetAllDataRows();
             var UpDataTables = GameEntry.DataTable.GetDataTable<TBUpgrade>().GetAllDataRows();
             // UpGradeCount is the number of upgrade rows, which is the level cap checked by the
             // three upgrade handlers.
             UpGradeCount = UpDataTables.Length;
             // Once the player is past the last shop unlock level, no section exists, so all bars
-            // are hidden. Level and ReBar are then left untouched.
+            // are hidden. PiecesPerSection and ReBar are then left untouched.
             if (PlayerLevel > ShopDataTables[ShopDataTables.Length - 1].LevelUnlock)
             {
                 BarObj1.SetActive(false);
@@ -437,7 +437,7 @@ namespace PrivoNix
             {
                 // The loop starts at 1 because each step reads row i - 1 as the lower bound of the
                 // section. Shop rows must be sorted by LevelUnlock. Example with unlocks 1, 4, 8
-                // and PlayerLevel 5: the section is 4..8 and Level becomes 4.
+                // and PlayerLevel 5: the section is 4..8 and PiecesPerSection becomes 4.
                 for (int i = 1; i <= ShopDataTables.Length; i++)
                 {
                     // At level 1 the comparison is strict. Otherwise a first row with LevelUnlock
@@ -448,28 +448,28 @@ namespace PrivoNix
                     {
                         if (ShopDataTables[i].LevelUnlock > PlayerLevel)
                         {
-                            SectionLen = ShopDataTables[i].LevelUnlock;
-                            SectionSmall = ShopDataTables[i - 1].LevelUnlock;
+                            SectionEnd = ShopDataTables[i].LevelUnlock;
+                            SectionStart = ShopDataTables[i - 1].LevelUnlock;
                             break;
                         }
                     }
                     else if (ShopDataTables[i].LevelUnlock >= PlayerLevel)
                     {
-                        SectionLen = ShopDataTables[i].LevelUnlock;
-                        SectionSmall = ShopDataTables[i - 1].LevelUnlock;
+                        SectionEnd = ShopDataTables[i].LevelUnlock;
+                        SectionStart = ShopDataTables[i - 1].LevelUnlock;
                         break;
                     }
                 }
 
-                // Level is the number of pieces needed in this section, i.e. the span of levels
+                // PiecesPerSection is the number of pieces needed in this section, i.e. the span of levels
                 // between two unlocks. With unlocks 4 and 8 it is 4, which selects BarObj2 in
                 // ReBar.
-                Level = SectionLen - SectionSmall;
-                ReBar(Level);
+                PiecesPerSection = SectionEnd - SectionStart;
+                ReBar(PiecesPerSection);
                 // A full set of pieces closes this panel at once and opens BoxGetPanel. OnClose
                 // then resets the pieces and grants the item, because PlayerPices still equals
-                // Level.
-                if(PlayerPices == Level)
+                // PiecesPerSection.
+                if(PlayerPices == PiecesPerSection)
                 {
                     Close(true, false);
                     StopAllCoroutines();
@@ -829,46 +829,46 @@ namespace PrivoNix
         /// <summary>
         /// 进度条
         /// </summary>
-        public void ReBar(int a)
+        public void ReBar(int pieceCount)
         {
-            GameObject Obj = null;
+            GameObject bar = null;
             // A section of 3 pieces uses BarObj1 and a section of 4 uses BarObj2. Any other size
             // falls to BarObj3, which must have at least that many "BarN" children.
-            if(a == 3)
+            if(pieceCount == 3)
             {
                 BarObj1.SetActive(true);
                 BarObj2.SetActive(false);
                 BarObj3.SetActive(false);
-                Obj = BarObj1;
+                bar = BarObj1;
             }
-            else if(a == 4)
+            else if(pieceCount == 4)
             {
                 BarObj1.SetActive(false);
                 BarObj2.SetActive(true);
                 BarObj3.SetActive(false);
-                Obj = BarObj2;
+                bar = BarObj2;
             }
             else
             {
                 BarObj1.SetActive(false);
                 BarObj2.SetActive(false);
                 BarObj3.SetActive(true);
-                Obj = BarObj3;
+                bar = BarObj3;
             }
 
             // Bars are found by the child names "Bar1".."BarN" under the chosen bar object and
             // start hidden. AddRewark must be a fresh list here, which RefreshData guarantees
             // before calling.
-            for (int i = 0; i < a; i++)
+            for (int i = 0; i < pieceCount; i++)
             {
                 string name = "Bar" + (i + 1).ToString();
-                Image temp = Obj.transform.Find(name).GetComponent<Image>();
-                temp.gameObject.SetActive(false);
-                AddRewark.Add(temp);
+                Image piece = bar.transform.Find(name).GetComponent<Image>();
+                piece.gameObject.SetActive(false);
+                AddRewark.Add(piece);
             }
             // Earlier pieces are shown full and the newest one starts empty so that ImageAdd can
             // animate it. Example with PlayerPices 3: Bar1 and Bar2 are full, and Bar3 fills from
-            // 0. PlayerPices must not exceed a; if it is 0, no bar is shown.
+            // 0. PlayerPices must not exceed pieceCount; if it is 0, no bar is shown.
             if (PlayerPices != 0)
             {
                 if (PlayerPices != 1)
@@ -881,7 +881,7 @@ namespace PrivoNix
                 }
                 AddRewark[PlayerPices - 1].gameObject.SetActive(true);
                 AddRewark[PlayerPices - 1].fillAmount = 0f;
-                Ima = AddRewark[PlayerPices - 1];
+                FillingPiece = AddRewark[PlayerPices - 1];
 
             }
         }
@@ -890,14 +890,14 @@ namespace PrivoNix
         /// </summary>
         public void ImageAdd()
         {
-            if (Ima != null)
+            if (FillingPiece != null)
             {
                 // Image clamps fillAmount to 0..1, so the sum reaches exactly 1.0 and the equality
                 // test ends the animation. The fill takes about one second of game time.
-                Ima.fillAmount += Time.deltaTime;
-                if (Ima.fillAmount == 1.0f)
+                FillingPiece.fillAmount += Time.deltaTime;
+                if (FillingPiece.fillAmount == 1.0f)
                 {
-                    Ima = null;
+                    FillingPiece = null;
                 }
             }
            
