@@ -88,7 +88,7 @@ namespace PrivoNix
         /// <summary>
         /// Set on every open and cleared once RefreshData has run for that open.
         /// </summary>
-        private bool IsOk;
+        private bool RefreshPending;
         //图片加载回调函数
         private GameFramework.Resource.LoadAssetCallbacks _loadAssetCallbacks;
         //加载的图片
@@ -109,7 +109,7 @@ namespace PrivoNix
         /// <summary>
         /// Ensures the offline check in OnOpen runs only once per panel instance.
         /// </summary>
-        private bool isOpen;
+        private bool offlineChecked;
         #endregion
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace PrivoNix
         protected override void OnInit(object userData)
         {
             base.OnInit(userData);
-            isOpen = false;
+            offlineChecked = false;
             _loadAssetCallbacks = new GameFramework.Resource.LoadAssetCallbacks(OnLoadSuccess, OnLoadFailed);
             // The four atlas images load asynchronously, and their callbacks may arrive in any
             // order. OnUpdate holds off RefreshData until all four are set.
@@ -188,8 +188,8 @@ namespace PrivoNix
             // The form is snapped back to the origin on every open, in case an earlier transition
             // moved it.
             GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-            // IsOk re-arms the one-time RefreshData in OnUpdate for this open.
-            IsOk = true;
+            // RefreshPending re-arms the one-time RefreshData in OnUpdate for this open.
+            RefreshPending = true;
             // All price and video buttons start hidden; ReData decides which ones to show.
             VideoObjCount.SetActive(false);
             VideoObjSpeed.SetActive(false);
@@ -203,9 +203,9 @@ namespace PrivoNix
             shanDang.SetActive(false);
             tiaoGuan.SetActive(false);
             gaiJinBi.SetActive(false);
-            // isOpen is set false only in OnInit, so this check runs once per panel instance.
-            // Later reopens skip both branches' side effects, apart from setting isOpen again.
-            if (GameEntry.Setting.HasSetting("Player.Outline") && isOpen == false)
+            // offlineChecked is set false only in OnInit, so this check runs once per panel instance.
+            // Later reopens skip both branches' side effects, apart from setting offlineChecked again.
+            if (GameEntry.Setting.HasSetting("Player.Outline") && offlineChecked == false)
             {
                 string OutlineTime = GameEntry.Setting.GetString("Player.Outline");
                 Debug.Log("OutlineTime+" + OutlineTime);
@@ -233,24 +233,24 @@ namespace PrivoNix
                 // March 09:07 becomes "03050907", which int.Parse reads as 3050907. The saved
                 // "Player.Outline" value is compared on the same layout, so it must be written in
                 // that format.
-                string time = month + day + hour + minute;
-                Debug.Log("time" + time);
+                string nowStamp = month + day + hour + minute;
+                Debug.Log("time" + nowStamp);
                 // The difference is taken on the packed MMddHHmm digits, not in minutes. Within
                 // one hour the numbers match minutes: 1158 to 1203 on the same day gives 45.
                 // Across an hour boundary they do not: 11:58 to 12:04 gives 1204 - 1158 = 46, not
                 // 6. Any result above 5 opens OutlinePanel, and so does a stamp dated later in the
                 // year than today, which was written last year.
-                if (int.Parse(time) - int.Parse(OutlineTime) > 5 || int.Parse(time) / 10000 < int.Parse(OutlineTime) / 10000)
+                if (int.Parse(nowStamp) - int.Parse(OutlineTime) > 5 || int.Parse(nowStamp) / 10000 < int.Parse(OutlineTime) / 10000)
                 {
                     GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OutlinePanel"), Constant.UIGroupNames.TipGroup, false);
                 }
-                isOpen = true;
+                offlineChecked = true;
             }
             else
             {
                 // With no saved stamp, or on any later open, the key is removed. The next first
                 // open therefore finds nothing and does not show OutlinePanel.
-                isOpen = true;
+                offlineChecked = true;
                 GameEntry.Setting.RemoveSetting("Player.Outline");
                 Debug.Log("No");
             }
@@ -370,11 +370,11 @@ namespace PrivoNix
         {
             base.OnUpdate(elapseSeconds, realElapseSeconds);
             // The four sprites load asynchronously from OnInit. RefreshData waits until all of
-            // them are present so that ReData never assigns a null sprite. OnOpen sets IsOk back
+            // them are present so that ReData never assigns a null sprite. OnOpen sets RefreshPending back
             // to true, so this runs exactly once per open once loading is done.
-            if (graySprite != null && countSprie != null && speedSprite != null && outlineSprite != null && IsOk == true)
+            if (graySprite != null && countSprie != null && speedSprite != null && outlineSprite != null && RefreshPending == true)
             {
-                IsOk = false;
+                RefreshPending = false;
                 RefreshData();
             }
             // ImageAdd runs every frame but does nothing unless ReBar set FillingPiece.
@@ -1001,12 +1001,12 @@ namespace PrivoNix
             // int.Parse throws.
             if (name.Length > 4)
             {
-                string number = GameEntry.Setting.GetString("Player.ArmyColor");
-                TBPropColor temp = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(int.Parse(number));
-                Color flag;
+                string colorId = GameEntry.Setting.GetString("Player.ArmyColor");
+                TBPropColor colorRow = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(int.Parse(colorId));
+                Color color;
                 // CityColor is stored without the leading "#", so one is added before parsing.
-                ColorUtility.TryParseHtmlString("#" + temp.CityColor, out flag);
-                GiftKL.transform.Find("Image/Image").GetComponent<Image>().color = flag;
+                ColorUtility.TryParseHtmlString("#" + colorRow.CityColor, out color);
+                GiftKL.transform.Find("Image/Image").GetComponent<Image>().color = color;
             }
             
             GiftKL.SetActive(true);
@@ -1680,8 +1680,8 @@ namespace PrivoNix
             GameEntry.Setting.RemoveAllSettings();
             // All settings are wiped, then ProcedurePreload rebuilds the default player data so
             // the game stays playable without a restart.
-            ProcedurePreload a = new ProcedurePreload();
-            a.ProducePlayerData();
+            ProcedurePreload preload = new ProcedurePreload();
+            preload.ProducePlayerData();
             int goldNumber = GameEntry.Setting.GetInt("Player.Gold");
             GoldText.text = goldNumber.ToString();
 
@@ -1695,17 +1695,17 @@ namespace PrivoNix
             // Non-numeric text makes int.Parse throw.
             int LevelNumber = int.Parse(tiaoGuan.transform.Find("InputField").GetComponent<InputField>().text);
             var dataRows = GameEntry.DataTable.GetDataTable<TBLevel>().GetAllDataRows();
-            bool IsOk = false;
+            bool found = false;
             for (int i = 0; i < dataRows.Length; i++)
             {
                 if (LevelNumber == dataRows[i].LevelSort)
                 {
-                    IsOk = true;
+                    found = true;
                     LevelNumber = dataRows[i].Id;
                     break;
                 }
             }
-            if (IsOk == true)
+            if (found == true)
             {
                 GameEntry.Setting.SetInt("Player.Stage", LevelNumber);
             }
