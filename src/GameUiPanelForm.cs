@@ -976,7 +976,6 @@ namespace PrivoNix
             GiftKL.transform.SetParent(ShopObj.transform);
             // The inner image is sized to the sprite's native size, then scaled per item kind
             // below.
-            GiftKL.transform.Find("Image/Image").GetComponent<Image>().sprite = null;
             GiftKL.transform.Find("Image/Image").GetComponent<Image>().sprite = sprite;
             GiftKL.transform.Find("Image/Image").GetComponent<Image>().SetNativeSize();
             tempName = "";
