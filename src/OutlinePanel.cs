@@ -42,7 +42,7 @@ namespace PrivoNix
         private float Speed;
         private bool OpenWard;
         private float Btntime;
-        private int Double;
+        private int Multiplier;
         private int m_Gold;
         private int GameGold;
 
@@ -77,7 +77,7 @@ namespace PrivoNix
             isChange = true;
             IsVideo = true;
             OpenWard = true;
-            Double = 1;
+            Multiplier = 1;
             Speed = 800;
             Btntime = 0;
 
@@ -128,16 +128,16 @@ namespace PrivoNix
                 // Minutes since the last time of day, for example 15:30 to 17:05 gives 95 minutes,
                 // which is 1H 35M.
                 int lastMin = int.Parse(lastHour)* 60 + int.Parse(lastMinute);
-                int nowMin = nowHour * 60 + nowMinute - lastMin;
-                int outHour = nowMin / 60; 
-                int outMin = nowMin - outHour * 60;
+                int elapsedMin = nowHour * 60 + nowMinute - lastMin;
+                int outHour = elapsedMin / 60; 
+                int outMin = elapsedMin - outHour * 60;
                 // Raises only the shown minutes to at least 5; the coins use the real elapsed
                 // time.
                 if (outMin < 5)
                 {
                     outMin = 5;
                 }
-                float outTime = nowMin / 60f;
+                float outTime = elapsedMin / 60f;
                 // Coins are Slot3Value times the hours as a fraction, floored: 95 minutes at 60
                 // per hour gives 95.
                 GameGold = Mathf.FloorToInt(upGrade.Slot3Value *outTime);
@@ -206,26 +206,26 @@ namespace PrivoNix
                     Arrow.GetComponent<RectTransform>().anchoredPosition.y);
 
                 float pos = Arrow.GetComponent<RectTransform>().anchoredPosition.x;
-                // Each zone is 120 units wide around its marker. Between zones, Double keeps the
+                // Each zone is 120 units wide around its marker. Between zones, Multiplier keeps the
                 // last value.
                 if ((Pos1.x - 60 <= pos && pos < Pos1.x + 60) || (Pos5.x- 60 <= pos && pos < Pos5.x + 60))
                 {
-                    Double = 2;
+                    Multiplier = 2;
                 }
                 else if ((Pos2.x- 60 <= pos && pos < Pos2.x + 60) || (Pos4.x- 60 <= pos && pos < Pos4.x + 60))
                 {
-                    Double = 3;
+                    Multiplier = 3;
                 }
                 else if ((Pos3.x- 60 <= pos && pos < Pos3.x + 60))
                 {
-                    Double = 4;
+                    Multiplier = 4;
                 }
 
                 // Cleared by Leave so the shown amount stays at the base gold once the player
                 // takes it without an ad.
                 if (IsVideo)
                 {
-                    int gold = GameGold * Double;
+                    int gold = GameGold * Multiplier;
                     GetGold.text = gold.ToString();
                     GetGold1.text = gold.ToString();
                 }
@@ -240,23 +240,23 @@ namespace PrivoNix
                 PlayUISound(audio.AudioName);
             }
             // The ad result comes back as a string and is passed on to VideoGet.
-            AdManager.Instance.ShowRewardedAd("10007", ADType.Offline_Reward_X2,s =>
+            AdManager.Instance.ShowRewardedAd("10007", ADType.Offline_Reward_X2,result =>
             {
-                VideoGet(s);
+                VideoGet(result);
             });
         }
         public void VideoGet(string result)
         {
-            int isOk = int.Parse(result);
+            int code = int.Parse(result);
             // A result of 2 means the ad played in full. Only then is the multiplied gold saved
             // and the arrow stopped at its current multiplier.
-            if (isOk == 2)
+            if (code == 2)
             {
                 LostBtn.GetComponent<Button>().enabled = false;
                 VideoBtn.gameObject.SetActive(false);
                 OpenWard = false;
 
-                GameEntry.Setting.SetInt("Player.Gold",GameGold * Double + m_Gold);
+                GameEntry.Setting.SetInt("Player.Gold",GameGold * Multiplier + m_Gold);
                 AddGold();
                 if (GameEntry.Setting.GetBool("Player.SoundEffect"))
                 {
@@ -269,8 +269,8 @@ namespace PrivoNix
             param.sceneId = 10007;
             param.videoId = 1;
             // Any result above 0 counts as fetched, and only 2 as played.
-            param.isFetchOk = isOk > 0 ? 1 : 0;
-            param.isPlayOk = isOk == 2 ? 1 : 0;
+            param.isFetchOk = code > 0 ? 1 : 0;
+            param.isPlayOk = code == 2 ? 1 : 0;
             AdManager.Instance.SendShowRewardAdEvent(param);
         }
 
