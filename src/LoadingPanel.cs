@@ -33,12 +33,12 @@ namespace PrivoNix
 
         private void SetProVal(object sender, GameFramework.Event.GameEventArgs args)
         {
-            float pro = ((LoadingUiEventArgs)args).Progress;
+            float progress = ((LoadingUiEventArgs)args).Progress;
             // A progress of zero or less keeps the last value, so the bar never drops back to zero
             // on such events.
-            if (pro > 0)
+            if (progress > 0)
             {
-                proVal = pro;
+                proVal = progress;
             }
             this.pro.value = proVal;
             // Latched: once any event reports the main UI loaded, later events cannot clear it.
