@@ -14,7 +14,7 @@ namespace PrivoNix
         public Image Go;
         public GameObject Clouds;
         private float time;
-        private bool IsClose;
+        private bool StartPending;
 
         protected override void OnOpen(object userData)
         {
@@ -24,9 +24,9 @@ namespace PrivoNix
             Go.transform.parent.gameObject.SetActive(false);
             Go.gameObject.SetActive(false);
             Go.rectTransform.localScale = new Vector3(1.2f, 1.2f, 1f);
-            // Set here so the first OnUpdate after opening runs Delay exactly once; OnUpdate
+            // Set here so the first OnUpdate after opening runs FireGameStart exactly once; OnUpdate
             // clears it afterwards.
-            IsClose = true;
+            StartPending = true;
             Clouds.SetActive(false);
             (GameEntry.Procedure.CurrentProcedure as ProcedureMain).GetGame().isChangeBgMusic = true;
             if (GameEntry.Setting.GetBool("Player.SoundEffect"))
@@ -68,10 +68,10 @@ namespace PrivoNix
         {
             base.OnUpdate(elapseSeconds, realElapseSeconds);
 
-            if (IsClose)
+            if (StartPending)
             {
-                Delay();
-                IsClose = false;
+                FireGameStart();
+                StartPending = false;
             }
         }
 
@@ -99,7 +99,7 @@ namespace PrivoNix
         /// Fires the game-start event, shows the clouds and closes the panel 2 seconds later
         /// through PLayCloud.
         /// </summary>
-        private void Delay()
+        private void FireGameStart()
         {
             GameEntry.Event.Fire(this, GameStartEventArgs.Create());
             Clouds.SetActive(true);
