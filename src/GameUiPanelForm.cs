@@ -1073,8 +1073,8 @@ namespace PrivoNix
             // Rows at the current levels supply the values shown in the middle of each button. A
             // table row must exist for every level a slot can have, including the starting level.
             var countLevelTable = UpDataTables.GetDataRow(PlayerCount);
-            var countSpeedTable = UpDataTables.GetDataRow(PlayerSpeed);
-            var countOutLineTable = UpDataTables.GetDataRow(PlayerOutline);
+            var speedLevelTable = UpDataTables.GetDataRow(PlayerSpeed);
+            var outLineLevelTable = UpDataTables.GetDataRow(PlayerOutline);
 
 
             //所有等级超过的情况
@@ -1282,7 +1282,7 @@ namespace PrivoNix
                         GrowSpeedObj.GetComponent<Button>().enabled = false;
                         // Slot2Value is stored in thousandths and shown as a decimal. For example,
                         // 1500 is displayed as "1.5".
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                         GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                     }
@@ -1291,7 +1291,7 @@ namespace PrivoNix
                         VideoObjSpeed.SetActive(false);
                         GlodObjSpeed.SetActive(true);
                         GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                         GrowSpeedObj.GetComponent<Button>().enabled = true;
                         GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
@@ -1305,7 +1305,7 @@ namespace PrivoNix
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                         }
@@ -1314,7 +1314,7 @@ namespace PrivoNix
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
@@ -1328,7 +1328,7 @@ namespace PrivoNix
                         OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                         VideoObjOutLine.SetActive(true);
                         GlodObjOutline.SetActive(false);
-                        OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                        OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                         OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                     }
                 }
@@ -1340,7 +1340,7 @@ namespace PrivoNix
                         GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                         VideoObjSpeed.SetActive(true);
                         GlodObjSpeed.SetActive(false);
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                         if (PlayerOutline == dataLen)
                         {
@@ -1348,7 +1348,7 @@ namespace PrivoNix
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                         }
@@ -1357,7 +1357,7 @@ namespace PrivoNix
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
@@ -1374,14 +1374,14 @@ namespace PrivoNix
                             GlodObjSpeed.SetActive(true);
                             GrowSpeedObj.GetComponent<Button>().enabled = false;
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             VideoObjOutLine.SetActive(true);
                             GlodObjOutline.SetActive(false);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                         }
                         else
@@ -1390,13 +1390,13 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                             VideoObjSpeed.SetActive(true);
                             GlodObjSpeed.SetActive(false);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
                             OutLineGoldObj.GetComponent<Image>().sprite = graySprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
                         }
@@ -1413,7 +1413,7 @@ namespace PrivoNix
                         GlodObjSpeed.SetActive(true);
                         GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                         GrowSpeedObj.GetComponent<Button>().enabled = false;
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                         GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
 
@@ -1423,7 +1423,7 @@ namespace PrivoNix
                         VideoObjSpeed.SetActive(false);
                         GlodObjSpeed.SetActive(true);
                         GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                         GrowSpeedObj.GetComponent<Button>().enabled = true;
                         GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
@@ -1436,7 +1436,7 @@ namespace PrivoNix
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                         }
@@ -1445,7 +1445,7 @@ namespace PrivoNix
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
@@ -1477,7 +1477,7 @@ namespace PrivoNix
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             VideoObjOutLine.SetActive(true);
                             GlodObjOutline.SetActive(false);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                         }
                         else
@@ -1492,7 +1492,7 @@ namespace PrivoNix
                             OutLineGoldObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
                         }
@@ -1509,7 +1509,7 @@ namespace PrivoNix
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                         }
@@ -1518,7 +1518,7 @@ namespace PrivoNix
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
@@ -1538,7 +1538,7 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                             VideoObjSpeed.SetActive(true);
                             GlodObjSpeed.SetActive(false);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                         }
                         else
@@ -1553,7 +1553,7 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjSpeed.SetActive(false);
                             GlodObjSpeed.SetActive(true);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                         }
@@ -1576,14 +1576,14 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjSpeed.SetActive(false);
                             GlodObjSpeed.SetActive(true);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             VideoObjOutLine.SetActive(true);
                             GlodObjOutline.SetActive(false);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                         }
                         else if (min == PlayerOutline)
@@ -1599,14 +1599,14 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjSpeed.SetActive(false);
                             GlodObjSpeed.SetActive(true);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             VideoObjOutLine.SetActive(true);
                             GlodObjOutline.SetActive(false);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                         }
                         else if (min == PlayerSpeed)
@@ -1622,13 +1622,13 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                             VideoObjSpeed.SetActive(true);
                             GlodObjSpeed.SetActive(false);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
                             OutLineGoldObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
 
@@ -1645,14 +1645,14 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjSpeed.SetActive(false);
                             GlodObjSpeed.SetActive(true);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
                             OutLineGoldObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
 
