@@ -29,10 +29,10 @@ namespace PrivoNix
         /// The pooled instance keeps its old values until Create sets them again, so both fields
         /// are always assigned here.
         /// </summary>
-        public static LoadingUiEventArgs Create(float val,bool mainuiLoaded)
+        public static LoadingUiEventArgs Create(float progress,bool mainuiLoaded)
         {
             LoadingUiEventArgs loadingUiEventArgs = ReferencePool.Acquire<LoadingUiEventArgs>();
-            loadingUiEventArgs.Progress = val;
+            loadingUiEventArgs.Progress = progress;
             loadingUiEventArgs.MainUiLoaded = mainuiLoaded;
             
             return loadingUiEventArgs;
