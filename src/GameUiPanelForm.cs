@@ -77,18 +77,18 @@ namespace PrivoNix
         private int PlayerPices;
 
         //每副本奖励份数
-        private int Level;
+        private int PiecesPerSection;
         //城墙士兵等级上限
         private int UpGradeCount;
         //碎片集合
         private List<Image> AddRewark;
         //播放填充动画的碎片
-        private Image Ima;
+        private Image FillingPiece;
         
         /// <summary>
         /// Set on every open and cleared once RefreshData has run for that open.
         /// </summary>
-        private bool IsOk;
+        private bool RefreshPending;
         //图片加载回调函数
         private GameFramework.Resource.LoadAssetCallbacks _loadAssetCallbacks;
         //加载的图片
@@ -109,7 +109,7 @@ namespace PrivoNix
         /// <summary>
         /// Ensures the offline check in OnOpen runs only once per panel instance.
         /// </summary>
-        private bool isOpen;
+        private bool offlineChecked;
         #endregion
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace PrivoNix
         protected override void OnInit(object userData)
         {
             base.OnInit(userData);
-            isOpen = false;
+            offlineChecked = false;
             _loadAssetCallbacks = new GameFramework.Resource.LoadAssetCallbacks(OnLoadSuccess, OnLoadFailed);
             // The four atlas images load asynchronously, and their callbacks may arrive in any
             // order. OnUpdate holds off RefreshData until all four are set.
@@ -188,8 +188,8 @@ namespace PrivoNix
             // The form is snapped back to the origin on every open, in case an earlier transition
             // moved it.
             GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-            // IsOk re-arms the one-time RefreshData in OnUpdate for this open.
-            IsOk = true;
+            // RefreshPending re-arms the one-time RefreshData in OnUpdate for this open.
+            RefreshPending = true;
             // All price and video buttons start hidden; ReData decides which ones to show.
             VideoObjCount.SetActive(false);
             VideoObjSpeed.SetActive(false);
@@ -203,9 +203,9 @@ namespace PrivoNix
             shanDang.SetActive(false);
             tiaoGuan.SetActive(false);
             gaiJinBi.SetActive(false);
-            // isOpen is set false only in OnInit, so this check runs once per panel instance.
-            // Later reopens skip both branches' side effects, apart from setting isOpen again.
-            if (GameEntry.Setting.HasSetting("Player.Outline") && isOpen == false)
+            // offlineChecked is set false only in OnInit, so this check runs once per panel instance.
+            // Later reopens skip both branches' side effects, apart from setting offlineChecked again.
+            if (GameEntry.Setting.HasSetting("Player.Outline") && offlineChecked == false)
             {
                 string OutlineTime = GameEntry.Setting.GetString("Player.Outline");
                 Debug.Log("OutlineTime+" + OutlineTime);
@@ -233,24 +233,24 @@ namespace PrivoNix
                 // March 09:07 becomes "03050907", which int.Parse reads as 3050907. The saved
                 // "Player.Outline" value is compared on the same layout, so it must be written in
                 // that format.
-                string time = month + day + hour + minute;
-                Debug.Log("time" + time);
+                string nowStamp = month + day + hour + minute;
+                Debug.Log("time" + nowStamp);
                 // The difference is taken on the packed MMddHHmm digits, not in minutes. Within
                 // one hour the numbers match minutes: 1158 to 1203 on the same day gives 45.
                 // Across an hour boundary they do not: 11:58 to 12:04 gives 1204 - 1158 = 46, not
                 // 6. Any result above 5 opens OutlinePanel, and so does a stamp dated later in the
                 // year than today, which was written last year.
-                if (int.Parse(time) - int.Parse(OutlineTime) > 5 || int.Parse(time) / 10000 < int.Parse(OutlineTime) / 10000)
+                if (int.Parse(nowStamp) - int.Parse(OutlineTime) > 5 || int.Parse(nowStamp) / 10000 < int.Parse(OutlineTime) / 10000)
                 {
                     GameEntry.UI.OpenUIForm(AssetUtility.GetUIFormAsset("OutlinePanel"), Constant.UIGroupNames.TipGroup, false);
                 }
-                isOpen = true;
+                offlineChecked = true;
             }
             else
             {
                 // With no saved stamp, or on any later open, the key is removed. The next first
                 // open therefore finds nothing and does not show OutlinePanel.
-                isOpen = true;
+                offlineChecked = true;
                 GameEntry.Setting.RemoveSetting("Player.Outline");
                 Debug.Log("No");
             }
@@ -296,11 +296,11 @@ namespace PrivoNix
             // The piece list and animated image are cleared here. RefreshData rebuilds them on the
             // next open.
             AddRewark = null;
-            Ima = null;
+            FillingPiece = null;
             // This only runs when the piece count reached the size of a section (none past the last
-            // unlock level, where Level is not set). Pieces go back to 0 and the last shop item
+            // unlock level, where PiecesPerSection is not set). Pieces go back to 0 and the last shop item
             // whose LevelUnlock is at or below PlayerLevel is added as not yet unlocked.
-            if (Level > 0 && PlayerPices == Level)
+            if (PiecesPerSection > 0 && PlayerPices == PiecesPerSection)
             {
                 PlayerPices = 0;
                 GameEntry.Setting.SetInt("Player.Pieces", PlayerPices);
@@ -370,14 +370,14 @@ namespace PrivoNix
         {
             base.OnUpdate(elapseSeconds, realElapseSeconds);
             // The four sprites load asynchronously from OnInit. RefreshData waits until all of
-            // them are present so that ReData never assigns a null sprite. OnOpen sets IsOk back
+            // them are present so that ReData never assigns a null sprite. OnOpen sets RefreshPending back
             // to true, so this runs exactly once per open once loading is done.
-            if (graySprite != null && countSprie != null && speedSprite != null && outlineSprite != null && IsOk == true)
+            if (graySprite != null && countSprie != null && speedSprite != null && outlineSprite != null && RefreshPending == true)
             {
-                IsOk = false;
+                RefreshPending = false;
                 RefreshData();
             }
-            // ImageAdd runs every frame but does nothing unless ReBar set Ima.
+            // ImageAdd runs every frame but does nothing unless ReBar set FillingPiece.
             ImageAdd();
             // Gold is read from settings every frame, so changes made by other panels or the test
             // tools show up without a refresh.
@@ -418,15 +418,15 @@ namespace PrivoNix
             AddRewark = new List<Image>();
             IsShop = false;
 
-            int SectionLen = 0;
-            int SectionSmall = 0;
+            int SectionEnd = 0;
+            int SectionStart = 0;
             var ShopDataTables = GameEntry.DataTable.GetDataTable<TBShop>().GetAllDataRows();
             var UpDataTables = GameEntry.DataTable.GetDataTable<TBUpgrade>().GetAllDataRows();
             // UpGradeCount is the number of upgrade rows, which is the level cap checked by the
             // three upgrade handlers.
             UpGradeCount = UpDataTables.Length;
             // Once the player is past the last shop unlock level, no section exists, so all bars
-            // are hidden. Level and ReBar are then left untouched.
+            // are hidden. PiecesPerSection and ReBar are then left untouched.
             if (PlayerLevel > ShopDataTables[ShopDataTables.Length - 1].LevelUnlock)
             {
                 BarObj1.SetActive(false);
@@ -437,7 +437,7 @@ namespace PrivoNix
             {
                 // The loop starts at 1 because each step reads row i - 1 as the lower bound of the
                 // section. Shop rows must be sorted by LevelUnlock. Example with unlocks 1, 4, 8
-                // and PlayerLevel 5: the section is 4..8 and Level becomes 4.
+                // and PlayerLevel 5: the section is 4..8 and PiecesPerSection becomes 4.
                 for (int i = 1; i <= ShopDataTables.Length; i++)
                 {
                     // At level 1 the comparison is strict. Otherwise a first row with LevelUnlock
@@ -448,28 +448,28 @@ namespace PrivoNix
                     {
                         if (ShopDataTables[i].LevelUnlock > PlayerLevel)
                         {
-                            SectionLen = ShopDataTables[i].LevelUnlock;
-                            SectionSmall = ShopDataTables[i - 1].LevelUnlock;
+                            SectionEnd = ShopDataTables[i].LevelUnlock;
+                            SectionStart = ShopDataTables[i - 1].LevelUnlock;
                             break;
                         }
                     }
                     else if (ShopDataTables[i].LevelUnlock >= PlayerLevel)
                     {
-                        SectionLen = ShopDataTables[i].LevelUnlock;
-                        SectionSmall = ShopDataTables[i - 1].LevelUnlock;
+                        SectionEnd = ShopDataTables[i].LevelUnlock;
+                        SectionStart = ShopDataTables[i - 1].LevelUnlock;
                         break;
                     }
                 }
 
-                // Level is the number of pieces needed in this section, i.e. the span of levels
+                // PiecesPerSection is the number of pieces needed in this section, i.e. the span of levels
                 // between two unlocks. With unlocks 4 and 8 it is 4, which selects BarObj2 in
                 // ReBar.
-                Level = SectionLen - SectionSmall;
-                ReBar(Level);
+                PiecesPerSection = SectionEnd - SectionStart;
+                ReBar(PiecesPerSection);
                 // A full set of pieces closes this panel at once and opens BoxGetPanel. OnClose
                 // then resets the pieces and grants the item, because PlayerPices still equals
-                // Level.
-                if(PlayerPices == Level)
+                // PiecesPerSection.
+                if(PlayerPices == PiecesPerSection)
                 {
                     Close(true, false);
                     StopAllCoroutines();
@@ -829,46 +829,46 @@ namespace PrivoNix
         /// <summary>
         /// 进度条
         /// </summary>
-        public void ReBar(int a)
+        public void ReBar(int pieceCount)
         {
-            GameObject Obj = null;
+            GameObject bar = null;
             // A section of 3 pieces uses BarObj1 and a section of 4 uses BarObj2. Any other size
             // falls to BarObj3, which must have at least that many "BarN" children.
-            if(a == 3)
+            if(pieceCount == 3)
             {
                 BarObj1.SetActive(true);
                 BarObj2.SetActive(false);
                 BarObj3.SetActive(false);
-                Obj = BarObj1;
+                bar = BarObj1;
             }
-            else if(a == 4)
+            else if(pieceCount == 4)
             {
                 BarObj1.SetActive(false);
                 BarObj2.SetActive(true);
                 BarObj3.SetActive(false);
-                Obj = BarObj2;
+                bar = BarObj2;
             }
             else
             {
                 BarObj1.SetActive(false);
                 BarObj2.SetActive(false);
                 BarObj3.SetActive(true);
-                Obj = BarObj3;
+                bar = BarObj3;
             }
 
             // Bars are found by the child names "Bar1".."BarN" under the chosen bar object and
             // start hidden. AddRewark must be a fresh list here, which RefreshData guarantees
             // before calling.
-            for (int i = 0; i < a; i++)
+            for (int i = 0; i < pieceCount; i++)
             {
                 string name = "Bar" + (i + 1).ToString();
-                Image temp = Obj.transform.Find(name).GetComponent<Image>();
-                temp.gameObject.SetActive(false);
-                AddRewark.Add(temp);
+                Image piece = bar.transform.Find(name).GetComponent<Image>();
+                piece.gameObject.SetActive(false);
+                AddRewark.Add(piece);
             }
             // Earlier pieces are shown full and the newest one starts empty so that ImageAdd can
             // animate it. Example with PlayerPices 3: Bar1 and Bar2 are full, and Bar3 fills from
-            // 0. PlayerPices must not exceed a; if it is 0, no bar is shown.
+            // 0. PlayerPices must not exceed pieceCount; if it is 0, no bar is shown.
             if (PlayerPices != 0)
             {
                 if (PlayerPices != 1)
@@ -881,7 +881,7 @@ namespace PrivoNix
                 }
                 AddRewark[PlayerPices - 1].gameObject.SetActive(true);
                 AddRewark[PlayerPices - 1].fillAmount = 0f;
-                Ima = AddRewark[PlayerPices - 1];
+                FillingPiece = AddRewark[PlayerPices - 1];
 
             }
         }
@@ -890,14 +890,14 @@ namespace PrivoNix
         /// </summary>
         public void ImageAdd()
         {
-            if (Ima != null)
+            if (FillingPiece != null)
             {
                 // Image clamps fillAmount to 0..1, so the sum reaches exactly 1.0 and the equality
                 // test ends the animation. The fill takes about one second of game time.
-                Ima.fillAmount += Time.deltaTime;
-                if (Ima.fillAmount == 1.0f)
+                FillingPiece.fillAmount += Time.deltaTime;
+                if (FillingPiece.fillAmount == 1.0f)
                 {
-                    Ima = null;
+                    FillingPiece = null;
                 }
             }
            
@@ -976,7 +976,6 @@ namespace PrivoNix
             GiftKL.transform.SetParent(ShopObj.transform);
             // The inner image is sized to the sprite's native size, then scaled per item kind
             // below.
-            GiftKL.transform.Find("Image/Image").GetComponent<Image>().sprite = null;
             GiftKL.transform.Find("Image/Image").GetComponent<Image>().sprite = sprite;
             GiftKL.transform.Find("Image/Image").GetComponent<Image>().SetNativeSize();
             tempName = "";
@@ -1001,12 +1000,12 @@ namespace PrivoNix
             // int.Parse throws.
             if (name.Length > 4)
             {
-                string number = GameEntry.Setting.GetString("Player.ArmyColor");
-                TBPropColor temp = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(int.Parse(number));
-                Color flag;
+                string colorId = GameEntry.Setting.GetString("Player.ArmyColor");
+                TBPropColor colorRow = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(int.Parse(colorId));
+                Color color;
                 // CityColor is stored without the leading "#", so one is added before parsing.
-                ColorUtility.TryParseHtmlString("#" + temp.CityColor, out flag);
-                GiftKL.transform.Find("Image/Image").GetComponent<Image>().color = flag;
+                ColorUtility.TryParseHtmlString("#" + colorRow.CityColor, out color);
+                GiftKL.transform.Find("Image/Image").GetComponent<Image>().color = color;
             }
             
             GiftKL.SetActive(true);
@@ -1074,8 +1073,8 @@ namespace PrivoNix
             // Rows at the current levels supply the values shown in the middle of each button. A
             // table row must exist for every level a slot can have, including the starting level.
             var countLevelTable = UpDataTables.GetDataRow(PlayerCount);
-            var countSpeedTable = UpDataTables.GetDataRow(PlayerSpeed);
-            var countOutLineTable = UpDataTables.GetDataRow(PlayerOutline);
+            var speedLevelTable = UpDataTables.GetDataRow(PlayerSpeed);
+            var outLineLevelTable = UpDataTables.GetDataRow(PlayerOutline);
 
 
             //所有等级超过的情况
@@ -1283,7 +1282,7 @@ namespace PrivoNix
                         GrowSpeedObj.GetComponent<Button>().enabled = false;
                         // Slot2Value is stored in thousandths and shown as a decimal. For example,
                         // 1500 is displayed as "1.5".
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                         GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                     }
@@ -1292,7 +1291,7 @@ namespace PrivoNix
                         VideoObjSpeed.SetActive(false);
                         GlodObjSpeed.SetActive(true);
                         GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                         GrowSpeedObj.GetComponent<Button>().enabled = true;
                         GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
@@ -1306,7 +1305,7 @@ namespace PrivoNix
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                         }
@@ -1315,7 +1314,7 @@ namespace PrivoNix
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
@@ -1329,7 +1328,7 @@ namespace PrivoNix
                         OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                         VideoObjOutLine.SetActive(true);
                         GlodObjOutline.SetActive(false);
-                        OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                        OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                         OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                     }
                 }
@@ -1341,7 +1340,7 @@ namespace PrivoNix
                         GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                         VideoObjSpeed.SetActive(true);
                         GlodObjSpeed.SetActive(false);
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                         if (PlayerOutline == dataLen)
                         {
@@ -1349,7 +1348,7 @@ namespace PrivoNix
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                         }
@@ -1358,7 +1357,7 @@ namespace PrivoNix
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
@@ -1375,14 +1374,14 @@ namespace PrivoNix
                             GlodObjSpeed.SetActive(true);
                             GrowSpeedObj.GetComponent<Button>().enabled = false;
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             VideoObjOutLine.SetActive(true);
                             GlodObjOutline.SetActive(false);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                         }
                         else
@@ -1391,13 +1390,13 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                             VideoObjSpeed.SetActive(true);
                             GlodObjSpeed.SetActive(false);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
                             OutLineGoldObj.GetComponent<Image>().sprite = graySprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
                         }
@@ -1414,7 +1413,7 @@ namespace PrivoNix
                         GlodObjSpeed.SetActive(true);
                         GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                         GrowSpeedObj.GetComponent<Button>().enabled = false;
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                         GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
 
@@ -1424,7 +1423,7 @@ namespace PrivoNix
                         VideoObjSpeed.SetActive(false);
                         GlodObjSpeed.SetActive(true);
                         GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
-                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                        GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                         GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                         GrowSpeedObj.GetComponent<Button>().enabled = true;
                         GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
@@ -1437,7 +1436,7 @@ namespace PrivoNix
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                         }
@@ -1446,7 +1445,7 @@ namespace PrivoNix
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
@@ -1478,7 +1477,7 @@ namespace PrivoNix
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             VideoObjOutLine.SetActive(true);
                             GlodObjOutline.SetActive(false);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                         }
                         else
@@ -1493,7 +1492,7 @@ namespace PrivoNix
                             OutLineGoldObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
                         }
@@ -1510,7 +1509,7 @@ namespace PrivoNix
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级已满";
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = "————";
                         }
@@ -1519,7 +1518,7 @@ namespace PrivoNix
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
@@ -1539,7 +1538,7 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                             VideoObjSpeed.SetActive(true);
                             GlodObjSpeed.SetActive(false);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                         }
                         else
@@ -1554,7 +1553,7 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjSpeed.SetActive(false);
                             GlodObjSpeed.SetActive(true);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                         }
@@ -1577,14 +1576,14 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjSpeed.SetActive(false);
                             GlodObjSpeed.SetActive(true);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             VideoObjOutLine.SetActive(true);
                             GlodObjOutline.SetActive(false);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                         }
                         else if (min == PlayerOutline)
@@ -1600,14 +1599,14 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjSpeed.SetActive(false);
                             GlodObjSpeed.SetActive(true);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = true;
                             OutLineGoldObj.GetComponent<Image>().sprite = outlineSprite;
                             VideoObjOutLine.SetActive(true);
                             GlodObjOutline.SetActive(false);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                         }
                         else if (min == PlayerSpeed)
@@ -1623,13 +1622,13 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = speedSprite;
                             VideoObjSpeed.SetActive(true);
                             GlodObjSpeed.SetActive(false);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
                             OutLineGoldObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
 
@@ -1646,14 +1645,14 @@ namespace PrivoNix
                             GrowSpeedObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjSpeed.SetActive(false);
                             GlodObjSpeed.SetActive(true);
-                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (countSpeedTable.Slot2Value / 1000.0f).ToString();
+                            GrowSpeedObj.transform.Find("Mid/Count").GetComponent<Text>().text = (speedLevelTable.Slot2Value / 1000.0f).ToString();
                             GrowSpeedObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerSpeed.ToString();
                             GrowSpeedObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = SpeedCost.ToString();
                             OutLineGoldObj.GetComponent<Button>().enabled = false;
                             OutLineGoldObj.GetComponent<Image>().sprite = graySprite;
                             VideoObjOutLine.SetActive(false);
                             GlodObjOutline.SetActive(true);
-                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = countOutLineTable.Slot3Value.ToString();
+                            OutLineGoldObj.transform.Find("Mid/Count").GetComponent<Text>().text = outLineLevelTable.Slot3Value.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Level").GetComponent<Text>().text = "等级" + PlayerOutline.ToString();
                             OutLineGoldObj.transform.Find("Buttom/Gold/Count").GetComponent<Text>().text = OutLineCost.ToString();
 
@@ -1680,8 +1679,8 @@ namespace PrivoNix
             GameEntry.Setting.RemoveAllSettings();
             // All settings are wiped, then ProcedurePreload rebuilds the default player data so
             // the game stays playable without a restart.
-            ProcedurePreload a = new ProcedurePreload();
-            a.ProducePlayerData();
+            ProcedurePreload preload = new ProcedurePreload();
+            preload.ProducePlayerData();
             int goldNumber = GameEntry.Setting.GetInt("Player.Gold");
             GoldText.text = goldNumber.ToString();
 
@@ -1695,17 +1694,17 @@ namespace PrivoNix
             // Non-numeric text makes int.Parse throw.
             int LevelNumber = int.Parse(tiaoGuan.transform.Find("InputField").GetComponent<InputField>().text);
             var dataRows = GameEntry.DataTable.GetDataTable<TBLevel>().GetAllDataRows();
-            bool IsOk = false;
+            bool found = false;
             for (int i = 0; i < dataRows.Length; i++)
             {
                 if (LevelNumber == dataRows[i].LevelSort)
                 {
-                    IsOk = true;
+                    found = true;
                     LevelNumber = dataRows[i].Id;
                     break;
                 }
             }
-            if (IsOk == true)
+            if (found == true)
             {
                 GameEntry.Setting.SetInt("Player.Stage", LevelNumber);
             }
