@@ -102,19 +102,19 @@ namespace PrivoNix
             Pieces++;
             GameEntry.Setting.SetInt("Player.Pieces", Pieces);
 
-            int stage1 = GameEntry.Setting.GetInt("Player.Stage");
+            int newStage = GameEntry.Setting.GetInt("Player.Stage");
             TBLevel[] tabs = GameEntry.DataTable.GetDataTable<TBLevel>().GetAllDataRows();
             // If no row has the current Id, the stage is saved unchanged.
             for (int i = 0; i < tabs.Length; i++)
             {
-                if (tabs[i].Id == stage1)
+                if (tabs[i].Id == newStage)
                 {
-                    stage1 = tabs[i].NextLevel;
+                    newStage = tabs[i].NextLevel;
                     break;
                 }
             }
 
-            GameEntry.Setting.SetInt("Player.Stage", stage1);
+            GameEntry.Setting.SetInt("Player.Stage", newStage);
 
             this.Gold.text = GameGold.ToString();
             // Base reward saved now. VideoGet overwrites it with three times the reward, not base
@@ -181,8 +181,8 @@ namespace PrivoNix
         {
             // Throws if the SDK passes a non-numeric string. 2 means the reward was earned; any
             // value above 0 counts as the ad being fetched.
-            int type = int.Parse(result);
-            if (type == 2)
+            int state = int.Parse(result);
+            if (state == (int)PlayAdReslut.IsComplete)
             {
                 videoBtn.enabled = false;
                 CloseBtn.enabled = false;
@@ -202,8 +202,8 @@ namespace PrivoNix
             param.adPoint = 20005;
             param.sceneId = 10005;
             param.videoId = 1;
-            param.isFetchOk = type > 0 ? 1 : 0;
-            param.isPlayOk = type == 2 ? 1 : 0;
+            param.isFetchOk = state > 0 ? 1 : 0;
+            param.isPlayOk = state == (int)PlayAdReslut.IsComplete ? 1 : 0;
             MelneTec.AdManager.Instance.SendShowRewardAdEvent(param);
 
         }
@@ -225,11 +225,11 @@ namespace PrivoNix
                 GameObject go = Instantiate(GoldImg, Content.transform);
                 go.GetComponent<RectTransform>().localScale = new Vector3(0.2f, 0.2f, 1);
 
-                Gold c = new Gold();
-                c.Encity = go;
-                c.Encity.SetActive(false);
-                c.Targetpos = pos;
-                Golds.Add(c);
+                Gold coin = new Gold();
+                coin.Encity = go;
+                coin.Encity.SetActive(false);
+                coin.Targetpos = pos;
+                Golds.Add(coin);
             }
             StartCoroutine(GoldEff());
         }
@@ -305,8 +305,8 @@ namespace PrivoNix
         /// </summary>
         public void Leave1()
         {
-            int goldcount = 0;
-            int lastgoldcount = 0;
+            int unlockLevel = 0;
+            int lastUnlockLevel = 0;
 
             TBShop[] tbs = GameEntry.DataTable.GetDataTable<TBShop>().GetAllDataRows();
             if (Level <= tbs[tbs.Length - 1].LevelUnlock)
@@ -321,8 +321,8 @@ namespace PrivoNix
                         }
                         else
                         {
-                            goldcount = tbs[i].LevelUnlock;
-                            lastgoldcount = tbs[i - 1].LevelUnlock;
+                            unlockLevel = tbs[i].LevelUnlock;
+                            lastUnlockLevel = tbs[i - 1].LevelUnlock;
                             break;
                         }
                     }
@@ -330,24 +330,24 @@ namespace PrivoNix
                     {
                         if (tbs[i].LevelUnlock >= Level)
                         {
-                            goldcount = tbs[i].LevelUnlock;
-                            lastgoldcount = tbs[i - 1].LevelUnlock;
+                            unlockLevel = tbs[i].LevelUnlock;
+                            lastUnlockLevel = tbs[i - 1].LevelUnlock;
                             break;
                         }
                     }
 
                 }
-                LevelCount = goldcount - lastgoldcount;
+                LevelCount = unlockLevel - lastUnlockLevel;
                 // Exact match only; a count that has gone past the target does not unlock.
                 if (Pieces == LevelCount)
                 {
                     Pieces = 0;
                     GameEntry.Setting.SetInt("Player.Pieces", Pieces);
 
-                    GameFramework.DataTable.IDataTable<TBShop> dtBulidings = GameEntry.DataTable.GetDataTable<TBShop>();
+                    GameFramework.DataTable.IDataTable<TBShop> shopTable = GameEntry.DataTable.GetDataTable<TBShop>();
                     int type = 0;
                     string name = "";
-                    TBShop[] tBShops = dtBulidings.GetAllDataRows();
+                    TBShop[] tBShops = shopTable.GetAllDataRows();
                     // Keeps the last row in table order whose unlock level is reached.
                     for (int i = 0; i < tBShops.Length; i++)
                     {
@@ -363,30 +363,24 @@ namespace PrivoNix
                     if (type == 1)
                     {
                         List<PlayerBuildings> playerBulidingss = JsonConvert.DeserializeObject<List<PlayerBuildings>>(GameEntry.Setting.GetString("Player.Bulidings"));
-                        int a = playerBulidingss.Count;
-
                         PlayerBuildings playerBulidings = new PlayerBuildings();
                         playerBulidings.Name = name;
                         playerBulidings.IsGet = false;
                         playerBulidings.IsUnlock = false;
                         playerBulidingss.Add(playerBulidings);
 
-                        int a1 = playerBulidingss.Count;
                         string json = JsonConvert.SerializeObject(playerBulidingss);
                         GameEntry.Setting.SetString("Player.Bulidings", json);
                     }
                     else if (type == 2)
                     {
                         List<PlayerArmys> playerArms = JsonConvert.DeserializeObject<List<PlayerArmys>>(GameEntry.Setting.GetString("Player.Armys"));
-                        int a = playerArms.Count;
-
                         PlayerArmys playerArmys = new PlayerArmys();
                         playerArmys.Name = name;
                         playerArmys.IsGet = false;
                         playerArmys.IsUnlock = false;
                         playerArms.Add(playerArmys);
 
-                        int a1 = playerArms.Count;
                         string json = JsonConvert.SerializeObject(playerArms);
                         GameEntry.Setting.SetString("Player.Armys", json);
                     }
@@ -394,15 +388,12 @@ namespace PrivoNix
                     {
 
                         List<PlayerArmyColors> playerArmyColors = JsonConvert.DeserializeObject<List<PlayerArmyColors>>(GameEntry.Setting.GetString("Player.ArmyColors"));
-                        int a = playerArmyColors.Count;
-
                         PlayerArmyColors playerArmyColor = new PlayerArmyColors();
                         playerArmyColor.Name = name;
                         playerArmyColor.IsGet = false;
                         playerArmyColor.IsUnlock = false;
                         playerArmyColors.Add(playerArmyColor);
 
-                        int a1 = playerArmyColors.Count;
                         string json = JsonConvert.SerializeObject(playerArmyColors);
                         GameEntry.Setting.SetString("Player.ArmyColors", json);
                     }
