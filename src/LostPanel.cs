@@ -47,9 +47,9 @@ namespace PrivoNix
             m_Gold = GameEntry.Setting.GetInt("Player.Gold");
             GoldText.GetComponent<Text>().text = m_Gold.ToString();
 
-            int  val = GameEntry.Setting.GetInt("Player.Stage");
+            int  stage = GameEntry.Setting.GetInt("Player.Stage");
             TBLevel level =
-                GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(val);
+                GameEntry.DataTable.GetDataTable<TBLevel>().GetDataRow(stage);
             // Integer division drops the remainder; for example a reward of 125 gives 12 coins.
             GameGold = level.LevelReward / 10;
             GetGold.text = GameGold.ToString();
