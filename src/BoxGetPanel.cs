@@ -72,10 +72,7 @@ namespace PrivoNix
              PACS = JsonConvert.DeserializeObject<List<PlayerArmyColors>>(_ArmyColors);
 
              // The saved piece count is reset to 0 every time the panel opens.
-             int h = GameEntry.Setting.GetInt("Player.Pieces");
-             h = 0;
-
-             GameEntry.Setting.SetInt("Player.Pieces", h);
+             GameEntry.Setting.SetInt("Player.Pieces", 0);
 
              openClose = false;
              closetime=0;
@@ -174,17 +171,17 @@ namespace PrivoNix
                  TBPropColor dataRow = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(int.Parse(PlayerColor));
 
 
-                 string ss = "";
+                 string prefix = "";
 
                  // Sprite names of 4 characters or fewer are left untinted and unscaled. Names
                  // starting with "City" are drawn at 0.4 scale.
                  if (tempSprite.name.Length > 4)
                  {
-                     ss = tempSprite.name.Substring(0, 4);
+                     prefix = tempSprite.name.Substring(0, 4);
                      Debug.Log(name);
                  }
 
-                 if (ss == "City")
+                 if (prefix == "City")
                  {
                      ToolImage.GetComponent<RectTransform>().localScale = new Vector3(0.4f, 0.4f, 1f);
                  }
@@ -194,11 +191,11 @@ namespace PrivoNix
                  }
                  if (tempSprite.name.Length > 4)
                  {
-                     Color whiteColor;
+                     Color cityColor;
                      // The item is tinted with the player's army colour from the colour table. If
                      // parsing fails, the out colour is left at its default.
-                     ColorUtility.TryParseHtmlString("#" + dataRow.CityColor, out whiteColor);
-                     ToolImage.GetComponent<Image>().color = whiteColor;
+                     ColorUtility.TryParseHtmlString("#" + dataRow.CityColor, out cityColor);
+                     ToolImage.GetComponent<Image>().color = cityColor;
 
 
                  }
@@ -300,25 +297,21 @@ namespace PrivoNix
              int resultNum = int.Parse(result);
              // A result of 2 means the ad was watched to the end. Only then is the item granted.
              // Any value above 0 counts as a fetched ad in the event sent below.
-             if(resultNum == 2)
+             if(resultNum == (int)MelneTec.PlayAdReslut.IsComplete)
              {
                  // Disabling the button stops a second reward while the panel closes.
                  VideoBtn.enabled = false;
-                 bool Is = false;
-                 Is = true;
-
                  // The newest item of each type is taken to be the last entry in its saved list.
                  // TypeId 1 is a building, 2 an army and 3 a colour.
                  if (TypeId == 1)
                  {
-                     PBS[PBS.Count - 1].IsUnlock = Is;
-                     PBS[PBS.Count - 1].IsGet = Is;
-                     string a =  PBS[PBS.Count-1].Name ;
+                     PBS[PBS.Count - 1].IsUnlock = true;
+                     PBS[PBS.Count - 1].IsGet = true;
 
                    
                      // Watching the ad also equips the item by saving its name as the current
                      // selection.
-                     GameEntry.Setting.SetString("Player.Buliding", a);
+                     GameEntry.Setting.SetString("Player.Buliding", PBS[PBS.Count - 1].Name);
 
 
                      TBShop[] dataRowBase = GameEntry.DataTable.GetDataTable<TBShop>().GetAllDataRows();
@@ -349,11 +342,10 @@ namespace PrivoNix
                  {
 
 
-                     PAS[PAS.Count - 1].IsUnlock = Is;
-                     PAS[PAS.Count - 1].IsGet = Is;
-                     string b =  PAS[PAS.Count-1].Name ;
+                     PAS[PAS.Count - 1].IsUnlock = true;
+                     PAS[PAS.Count - 1].IsGet = true;
                     
-                     GameEntry.Setting.SetString("Player.Army", b);
+                     GameEntry.Setting.SetString("Player.Army", PAS[PAS.Count - 1].Name);
 
                      TBShop[] dataRowBase = GameEntry.DataTable.GetDataTable<TBShop>().GetAllDataRows();
                    
@@ -378,12 +370,11 @@ namespace PrivoNix
                  }
                  else if (TypeId == 3)
                  {
-                     PACS[PACS.Count - 1].IsUnlock = Is;
-                     PACS[PACS.Count - 1].IsGet = Is;
+                     PACS[PACS.Count - 1].IsUnlock = true;
+                     PACS[PACS.Count - 1].IsGet = true;
 
-                     string c = PACS[PACS.Count-1].Name ;
                     
-                     GameEntry.Setting.SetString("Player.ArmyColor", c);
+                     GameEntry.Setting.SetString("Player.ArmyColor", PACS[PACS.Count - 1].Name);
 
                      TBShop[] dataRowBase = GameEntry.DataTable.GetDataTable<TBShop>().GetAllDataRows();
                      
@@ -426,7 +417,7 @@ namespace PrivoNix
              rewardAdParam.sceneId = 10006;
              rewardAdParam.videoId = 1;
              rewardAdParam.isFetchOk = resultNum > 0 ? 1 : 0;
-             rewardAdParam.isPlayOk = resultNum == 2 ? 1 : 0;
+             rewardAdParam.isPlayOk = resultNum == (int)MelneTec.PlayAdReslut.IsComplete ? 1 : 0;
              MelneTec.AdManager.Instance.SendShowRewardAdEvent(rewardAdParam);
 
 
@@ -444,20 +435,17 @@ namespace PrivoNix
                  PlayUISound(dataRow.AudioName);
              }
 
-            bool Is = false;
-            Is = true;
-
             if (TypeId == 1)
             {
 
-                PBS[PBS.Count - 1].IsGet = Is;
+                PBS[PBS.Count - 1].IsGet = true;
                 string playerBulidings = JsonConvert.SerializeObject(PBS);
                 GameEntry.Setting.SetString("Player.Bulidings", playerBulidings);
 
             }
             else if (TypeId == 2)
             {
-                PAS[PAS.Count - 1].IsGet = Is;
+                PAS[PAS.Count - 1].IsGet = true;
                 string playerArmys = JsonConvert.SerializeObject(PAS);
 
                 GameEntry.Setting.SetString("Player.Armys", playerArmys);
@@ -465,7 +453,7 @@ namespace PrivoNix
             }
             else if (TypeId == 3)
             {
-                PACS[PACS.Count - 1].IsGet = Is;
+                PACS[PACS.Count - 1].IsGet = true;
 
                 string playerArmyColors = JsonConvert.SerializeObject(PACS);
 
@@ -492,7 +480,7 @@ namespace PrivoNix
         }
          public void ReBar(int DisNeedLevel)
          {
-             GameObject a=null;
+             GameObject barGroup=null;
             
 
              // 3 levels use BarObj1, 4 use BarObj2, and any other count uses BarObj3.
@@ -501,7 +489,7 @@ namespace PrivoNix
                  BarObj1.SetActive(true);
                  BarObj2.SetActive(false);
                  BarObj3.SetActive(false);
-                 a = BarObj1;
+                 barGroup = BarObj1;
 
                  
 
@@ -511,14 +499,14 @@ namespace PrivoNix
                  BarObj1.SetActive(false);
                  BarObj2.SetActive(true);
                  BarObj3.SetActive(false);
-                 a = BarObj2;
+                 barGroup = BarObj2;
              }
              else
              {
                  BarObj1.SetActive(false);
                  BarObj2.SetActive(false);
                  BarObj3.SetActive(true);
-                 a = BarObj3;
+                 barGroup = BarObj3;
              }
 
 
@@ -528,9 +516,9 @@ namespace PrivoNix
              // empty.
              for (int i=0;i<DisNeedLevel;i++)            //生成显示条
              {
-                 string obstr = "Bar";
-                 obstr = obstr+(i+1).ToString();
-                 Image _Image = a.transform.Find(obstr).GetComponent<Image>();
+                 string barName = "Bar";
+                 barName = barName+(i+1).ToString();
+                 Image _Image = barGroup.transform.Find(barName).GetComponent<Image>();
                  _Image.gameObject.SetActive(true);
 
                  _Image.fillAmount = 1;
