@@ -89,7 +89,7 @@ namespace PrivoNix
 
 
 
-        private SkinItemData _SID;
+        private SkinItemData _clickedItem;
         private float SparkTime;
         public float Speed;
         public float Height;
@@ -145,7 +145,7 @@ namespace PrivoNix
             // -1 matches no tab, so the ChooseArmy(true) call below always builds the list instead
             // of returning early.
             tabId = -1;
-            _SID = null;
+            _clickedItem = null;
 
 
             string PlayerBulidings = GameEntry.Setting.GetString("Player.Bulidings");
@@ -270,8 +270,8 @@ namespace PrivoNix
         {
             int _colorId = int.Parse(NowColor);
 
-            IDataTable<TBPropColor> dtMap = GameEntry.DataTable.GetDataTable<TBPropColor>();
-            TBPropColor ItemColorConfig = dtMap.GetDataRow(_colorId);
+            IDataTable<TBPropColor> colorTable = GameEntry.DataTable.GetDataTable<TBPropColor>();
+            TBPropColor ItemColorConfig = colorTable.GetDataRow(_colorId);
 
             float h = Mathf.Min(maxArmy * rate, maxArmy);
 
@@ -294,13 +294,13 @@ namespace PrivoNix
                     // MinS and MaxS are percentages. For example, with MinS 20, MaxS 80 and rate
                     // 0.5: (20 + 0.5*60)/100 = 0.5 saturation. Hue and value come from the current
                     // side colour unchanged.
-                    float newS2 = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
-                    Color newLeftC = Color.HSVToRGB(inH, newS2, inV);
+                    float citySaturation = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
+                    Color cityColor = Color.HSVToRGB(inH, citySaturation, inV);
 
 
                     Color.RGBToHSV(colLeftPlane, out float inH1, out float inS1, out float inV1);
-                    float newS3 = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
-                    Color newLeftC1 = Color.HSVToRGB(inH1, newS3, inV1);
+                    float planeSaturation = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
+                    Color planeColor = Color.HSVToRGB(inH1, planeSaturation, inV1);
 
                     int count = PlayerMap.GetComponent<MeshRenderer>().materials.Length;
 
@@ -310,8 +310,8 @@ namespace PrivoNix
                         // " (Instance)" suffix, so the match has to include it.
                         if (PlayerMap.GetComponent<MeshRenderer>().materials[i].name.Equals("Unoccupied (Instance)"))
                         {
-                            PlayerMap.GetComponent<MeshRenderer>().materials[i].color = newLeftC1;
-                            PLayerCity.transform.Find("City").GetComponent<MeshRenderer>().material.color = newLeftC;
+                            PlayerMap.GetComponent<MeshRenderer>().materials[i].color = planeColor;
+                            PLayerCity.transform.Find("City").GetComponent<MeshRenderer>().material.color = cityColor;
                         }
                     }
 
@@ -334,13 +334,13 @@ namespace PrivoNix
                     _rate = Mathf.Clamp(_rate, 0f, 1f);
 
                     Color.RGBToHSV(colLeftCity, out float inH, out float inS, out float inV);
-                    float newS2 = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
-                    Color newLeftC = Color.HSVToRGB(inH, newS2, inV);
+                    float citySaturation = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
+                    Color cityColor = Color.HSVToRGB(inH, citySaturation, inV);
 
 
                     Color.RGBToHSV(colLeftPlane, out float inH1, out float inS1, out float inV1);
-                    float newS3 = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
-                    Color newLeftC1 = Color.HSVToRGB(inH1, newS3, inV1);
+                    float planeSaturation = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
+                    Color planeColor = Color.HSVToRGB(inH1, planeSaturation, inV1);
 
 
                     int count = PlayerMap.GetComponent<MeshRenderer>().materials.Length;
@@ -350,11 +350,11 @@ namespace PrivoNix
                         if (PlayerMap.GetComponent<MeshRenderer>().materials[i].name.Equals("Unoccupied (Instance)"))
                         {
 
-                            PlayerMap.GetComponent<MeshRenderer>().materials[i].color = newLeftC1;
+                            PlayerMap.GetComponent<MeshRenderer>().materials[i].color = planeColor;
                             break;
                         }
                     }
-                    PLayerCity.transform.Find("City").GetComponent<MeshRenderer>().material.color = newLeftC;
+                    PLayerCity.transform.Find("City").GetComponent<MeshRenderer>().material.color = cityColor;
                 });
 
 
@@ -374,8 +374,8 @@ namespace PrivoNix
             GameObject _buildGo;
             int _colorId = int.Parse(NowColor);
 
-            IDataTable<TBPropColor> dtMap = GameEntry.DataTable.GetDataTable<TBPropColor>();
-            TBPropColor ItemColorConfig = dtMap.GetDataRow(_colorId);
+            IDataTable<TBPropColor> colorTable = GameEntry.DataTable.GetDataTable<TBPropColor>();
+            TBPropColor ItemColorConfig = colorTable.GetDataRow(_colorId);
 
             // Height scales with rate and is capped at maxHeight. For example, with rate 10/18 and
             // maxHeight 5, h is about 2.78.
@@ -427,13 +427,13 @@ namespace PrivoNix
 
 
                 Color.RGBToHSV(colLeftCity, out float inH, out float inS, out float inV);
-                float newS2 = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
-                Color newLeftC = Color.HSVToRGB(inH, newS2, inV);
+                float citySaturation = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
+                Color cityColor = Color.HSVToRGB(inH, citySaturation, inV);
 
 
                 Color.RGBToHSV(colLeftPlane, out float inH1, out float inS1, out float inV1);
-                float newS3 = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
-                Color newLeftC1 = Color.HSVToRGB(inH1, newS3, inV1);
+                float planeSaturation = (ItemColorConfig.MinS + _rate * (ItemColorConfig.MaxS - ItemColorConfig.MinS)) / 100f;
+                Color planeColor = Color.HSVToRGB(inH1, planeSaturation, inV1);
 
 
                 int count = _mapGo.GetComponent<MeshRenderer>().materials.Length;
@@ -442,11 +442,11 @@ namespace PrivoNix
                 {
                     if (_mapGo.GetComponent<MeshRenderer>().materials[i].name == "Unoccupied (Instance)")
                     {
-                        _mapGo.GetComponent<MeshRenderer>().materials[i].color = newLeftC1;
+                        _mapGo.GetComponent<MeshRenderer>().materials[i].color = planeColor;
                         break;
                     }
                 }
-                _cityGo.transform.Find("City").GetComponent<MeshRenderer>().material.color = newLeftC;
+                _cityGo.transform.Find("City").GetComponent<MeshRenderer>().material.color = cityColor;
             });
         }
 
@@ -472,27 +472,27 @@ namespace PrivoNix
             tempPlayerBuild = PlayerBuild;
             tempArmyBuilding = ArmyBuilding;
 
-            IDataTable<TBConst> dtMap = GameEntry.DataTable.GetDataTable<TBConst>();
+            IDataTable<TBConst> constTable = GameEntry.DataTable.GetDataTable<TBConst>();
             bool parseResult = false;
 
             // TBConst rows 3, 1, 4 and 2 hold the spark time, speed, flight height and fan angle.
             // When a value does not parse, the fallback after it is used.
-            var shipyMap = dtMap.GetDataRow(3);
-            parseResult = float.TryParse(shipyMap.ConfigValue, out SparkTime);
+            var sparkTimeRow = constTable.GetDataRow(3);
+            parseResult = float.TryParse(sparkTimeRow.ConfigValue, out SparkTime);
             SparkTime = parseResult ? SparkTime : 0.8f;
 
-            var shipMap = dtMap.GetDataRow(1);
-            parseResult = float.TryParse(shipMap.ConfigValue, out Speed);
+            var speedRow = constTable.GetDataRow(1);
+            parseResult = float.TryParse(speedRow.ConfigValue, out Speed);
             Speed = parseResult ? Speed : 8f;
 
-            var attMap = dtMap.GetDataRow(4);
-            parseResult = float.TryParse(attMap.ConfigValue, out Height);
+            var heightRow = constTable.GetDataRow(4);
+            parseResult = float.TryParse(heightRow.ConfigValue, out Height);
             Height = parseResult ? Height : 8f;
 
 
 
-            var attPMap = dtMap.GetDataRow(2);
-            parseResult = float.TryParse(attPMap.ConfigValue, out _angle);
+            var angleRow = constTable.GetDataRow(2);
+            parseResult = float.TryParse(angleRow.ConfigValue, out _angle);
             _angle = parseResult ? _angle : 10f;
             // Throws if NowColor is not an int or has no TBPropColor row.
             TBPropColor ItemColorConfig = GameEntry.DataTable.GetDataTable<TBPropColor>().GetDataRow(int.Parse(NowColor));
@@ -519,10 +519,10 @@ namespace PrivoNix
                 tank.transform.localPosition = tempPlayerBuild.transform.localPosition + new Vector3(0f, 5f, 0f);
                 buttlesCache.Add(new ShopArmyData(tank, this));
                 AllButtles.Add(tank);
-                ColorUtility.TryParseHtmlString("#" + ItemColorConfig.SoldierColor, out Color _colLeftCity);
+                ColorUtility.TryParseHtmlString("#" + ItemColorConfig.SoldierColor, out Color soldierColor);
                 // The child is looked up by the prefab's own name. A skin swap renames the new
                 // child to match, so this lookup keeps working.
-                tank.transform.Find(ButtleObj.name).GetComponent<MeshRenderer>().material.color = _colLeftCity;
+                tank.transform.Find(ButtleObj.name).GetComponent<MeshRenderer>().material.color = soldierColor;
             }
             for (int i = 0; i < m_PrefabData.Count; i++)
             {
@@ -580,7 +580,6 @@ namespace PrivoNix
             yield return delayTm;
 
             int _groupId = 0;
-            Vector3 sp = tempPlayerBuild.transform.position;
             _direction = (tempArmyBuilding.transform.position - tempPlayerBuild.transform.position);
             // Flattened to the ground plane so that the fan rotation about Vector3.up does not
             // tilt the soldiers.
@@ -638,17 +637,17 @@ namespace PrivoNix
         private void SetColor()
         {
             int _colorId = int.Parse(NowColor);
-            IDataTable<TBPropColor> dtMap = GameEntry.DataTable.GetDataTable<TBPropColor>();
-            TBPropColor ItemColorConfig = dtMap.GetDataRow(_colorId);
+            IDataTable<TBPropColor> colorTable = GameEntry.DataTable.GetDataTable<TBPropColor>();
+            TBPropColor ItemColorConfig = colorTable.GetDataRow(_colorId);
 
             Color.RGBToHSV(colLeftCity, out float inH, out  float inS, out float inV);
 
-            float newS = ItemColorConfig.MinS / 100f;
-            colRightCity = Color.HSVToRGB(inH, newS, inV);
+            float citySaturation = ItemColorConfig.MinS / 100f;
+            colRightCity = Color.HSVToRGB(inH, citySaturation, inV);
 
             Color.RGBToHSV(colLeftPlane, out float inH1, out float inS1, out float inV1);
-            float newS1 = ItemColorConfig.MinS / 100f;
-            colRightPlane = Color.HSVToRGB(inH1, newS1, inV1);
+            float planeSaturation = ItemColorConfig.MinS / 100f;
+            colRightPlane = Color.HSVToRGB(inH1, planeSaturation, inV1);
         }
 
 
@@ -908,11 +907,11 @@ namespace PrivoNix
         /// <summary>
         /// Highlights the clicked item. If it is unlocked, it equips it, saves it and updates the
         /// preview. If it is locked, it shows a rewarded video; VideoGet then reads the item back
-        /// from _SID.
+        /// from _clickedItem.
         /// </summary>
         public void OnClickItemBtn(SkinItemData data)
         {
-            _SID = data;
+            _clickedItem = data;
             // Assumes the current procedure is ProcedureMain; the cast throws otherwise.
             Game game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
             for (int i = 0; i < m_SkinItemDatas.Count; i++)
@@ -998,9 +997,9 @@ namespace PrivoNix
                         // keeps the side tint.
                         Color _color = AllButtles[i].transform.Find(_oldName).gameObject.GetComponent<MeshRenderer>().material.color;
                         Destroy(AllButtles[i].transform.Find(_oldName).gameObject);
-                        GameObject Tank1 = Instantiate(ButtleObj.transform.Find(ButtleObj.name).gameObject, AllButtles[i].transform);
-                        Tank1.name = ButtleObj.name;
-                        Tank1.GetComponent<MeshRenderer>().material.color = _color;
+                        GameObject soldierMesh = Instantiate(ButtleObj.transform.Find(ButtleObj.name).gameObject, AllButtles[i].transform);
+                        soldierMesh.name = ButtleObj.name;
+                        soldierMesh.GetComponent<MeshRenderer>().material.color = _color;
                     }
                 }
                 else if (data.ItemClass == 3)
@@ -1074,10 +1073,10 @@ namespace PrivoNix
                         }
                     }
 
-                    ColorUtility.TryParseHtmlString("#" + ItemColorConfig.SoldierColor, out Color _colLeftCity);
+                    ColorUtility.TryParseHtmlString("#" + ItemColorConfig.SoldierColor, out Color soldierColor);
                     for (int i = 0; i < AllButtles.Count; i++)
                     {
-                        AllButtles[i].transform.Find(ButtleObj.name).GetComponent<MeshRenderer>().material.color = _colLeftCity;
+                        AllButtles[i].transform.Find(ButtleObj.name).GetComponent<MeshRenderer>().material.color = soldierColor;
                     }
                 }
 
@@ -1095,13 +1094,13 @@ namespace PrivoNix
         }
 
         /// <summary>
-        /// Handles the rewarded-video result for the item stored in _SID. On completion it unlocks
+        /// Handles the rewarded-video result for the item stored in _clickedItem. On completion it unlocks
         /// the item, equips it, updates the preview and saves both the choice and the unlock list.
         /// A report event is sent whatever the result.
         /// </summary>
         public void VideoGet(string result)
         {
-            SkinItemData data = _SID;
+            SkinItemData data = _clickedItem;
             Game game = ((ProcedureMain)GameEntry.Procedure.CurrentProcedure).GetGame();
 
             int state = int.Parse(result);
@@ -1220,9 +1219,9 @@ namespace PrivoNix
                     {
                         Color _color = AllButtles[i].transform.Find(_oldName).gameObject.GetComponent<MeshRenderer>().material.color;
                         Destroy(AllButtles[i].transform.Find(_oldName).gameObject);
-                        GameObject Tank1 = Instantiate(ButtleObj.transform.Find(ButtleObj.name).gameObject, AllButtles[i].transform);
-                        Tank1.name = ButtleObj.name;
-                        Tank1.GetComponent<MeshRenderer>().material.color = _color;
+                        GameObject soldierMesh = Instantiate(ButtleObj.transform.Find(ButtleObj.name).gameObject, AllButtles[i].transform);
+                        soldierMesh.name = ButtleObj.name;
+                        soldierMesh.GetComponent<MeshRenderer>().material.color = _color;
                     }
 
 
@@ -1289,10 +1288,10 @@ namespace PrivoNix
                         }
                     }
 
-                    ColorUtility.TryParseHtmlString("#" + ItemColorConfig.SoldierColor, out Color _colLeftCity);
+                    ColorUtility.TryParseHtmlString("#" + ItemColorConfig.SoldierColor, out Color soldierColor);
                     for (int i = 0; i < AllButtles.Count; i++)
                     {
-                        AllButtles[i].transform.Find(ButtleObj.name).GetComponent<MeshRenderer>().material.color = _colLeftCity;
+                        AllButtles[i].transform.Find(ButtleObj.name).GetComponent<MeshRenderer>().material.color = soldierColor;
                     }
 
                     GameEntry.Setting.SetString("Player.ArmyColor", NowColor);
@@ -1308,15 +1307,15 @@ namespace PrivoNix
 
             }
 
-            RewardAdParam fDdaram = new RewardAdParam();
-            fDdaram.adPoint = (int)MelneTec.AdPoint.Feed_Show;
-            fDdaram.sceneId = (int)MelneTec.SceneInfo.ItemShop;
-            fDdaram.videoId = (int)MelneTec.VideoPos.PlayAskPanel;
+            RewardAdParam adParam = new RewardAdParam();
+            adParam.adPoint = (int)MelneTec.AdPoint.Feed_Show;
+            adParam.sceneId = (int)MelneTec.SceneInfo.ItemShop;
+            adParam.videoId = (int)MelneTec.VideoPos.PlayAskPanel;
             // A state above zero counts as the video having been fetched; only IsComplete counts
             // as played.
-            fDdaram.isFetchOk = state > 0 ? 1 : 0; //是不是获取到数据，0代表获取失败 
-            fDdaram.isPlayOk = state == (int)MelneTec.PlayAdReslut.IsComplete ? 1 : 0;//i是不是播放成功
-            MelneTec.AdManager.Instance.SendShowRewardAdEvent(fDdaram);
+            adParam.isFetchOk = state > 0 ? 1 : 0; //是不是获取到数据，0代表获取失败 
+            adParam.isPlayOk = state == (int)MelneTec.PlayAdReslut.IsComplete ? 1 : 0;//i是不是播放成功
+            MelneTec.AdManager.Instance.SendShowRewardAdEvent(adParam);
         }
 
         /// <summary>
