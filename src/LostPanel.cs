@@ -118,11 +118,11 @@ namespace PrivoNix
         }
         private IEnumerator GoldEff()
         {
-            yield return StartCoroutine(GoldProgress1());
+            yield return StartCoroutine(GoldBurst());
             // The count runs from the gold before the reward to the saved total; its OnComplete
             // calls Leave after 1.5 seconds.
-            yield return StartCoroutine(GoldProgress3(GoldText.GetComponent<Text>(),m_Gold,GameEntry.Setting.GetInt("Player.Gold") ,1.5f));
-            yield return StartCoroutine(GoldProgress2());// 主槽金币
+            yield return StartCoroutine(GoldCountUp(GoldText.GetComponent<Text>(),m_Gold,GameEntry.Setting.GetInt("Player.Gold") ,1.5f));
+            yield return StartCoroutine(GoldFlyToCounter());// 主槽金币
 
         }
 
@@ -130,7 +130,7 @@ namespace PrivoNix
         /// Coin i moves for 0.2 + i * r seconds, with r between 0 and 0.01, so later coins can land
         /// later; the wait covers 0.2 + 19 * 0.01 = 0.39 seconds.
         /// </summary>
-        private IEnumerator GoldProgress1()
+        private IEnumerator GoldBurst()
         {
             s = DOTween.Sequence();
             for (int i = 0; i < Golds.Count; i++)
@@ -143,7 +143,7 @@ namespace PrivoNix
             }
             yield return new WaitForSeconds(boomFly + (Golds.Count - 1) * boomDelay);
         }
-        private IEnumerator GoldProgress2()
+        private IEnumerator GoldFlyToCounter()
         {
             s = DOTween.Sequence();
             flyDelayTotal = 0;
@@ -183,7 +183,7 @@ namespace PrivoNix
             
         }
         
-        private IEnumerator GoldProgress3(Text coinText,int startValue, int endValue, float spaceTime)
+        private IEnumerator GoldCountUp(Text coinText,int startValue, int endValue, float spaceTime)
         {
             DOTween.To((value) =>
             {

@@ -322,14 +322,14 @@ namespace PrivoNix
 
         private IEnumerator GoldEff()
         {
-            yield return StartCoroutine(GoldProgress1());
+            yield return StartCoroutine(GoldBurst());
             // The count runs from the gold before the reward to the saved total, then Leave1
             // closes the panel.
-            yield return StartCoroutine(GoldProgress3(GoldText.GetComponent<Text>(), m_Gold, GameEntry.Setting.GetInt("Player.Gold"), 1.5f));
-            yield return StartCoroutine(GoldProgress2());// 主槽金币
+            yield return StartCoroutine(GoldCountUp(GoldText.GetComponent<Text>(), m_Gold, GameEntry.Setting.GetInt("Player.Gold"), 1.5f));
+            yield return StartCoroutine(GoldFlyToCounter());// 主槽金币
         }
 
-        private IEnumerator GoldProgress1()
+        private IEnumerator GoldBurst()
         {
             s = DOTween.Sequence();
             for (int i = 0; i < Golds.Count; i++)
@@ -342,7 +342,7 @@ namespace PrivoNix
             }
             yield return new WaitForSeconds(boomFly + (Golds.Count - 1) * boomDelay);
         }
-        private IEnumerator GoldProgress2()
+        private IEnumerator GoldFlyToCounter()
         {
             s = DOTween.Sequence();
             flyDelayTotal = 0;
@@ -369,7 +369,7 @@ namespace PrivoNix
             }
             Golds.Clear();
         }
-        private IEnumerator GoldProgress3(Text coinText, int startValue, int endValue, float spaceTime)
+        private IEnumerator GoldCountUp(Text coinText, int startValue, int endValue, float spaceTime)
         {
             DOTween.To((value) =>
             {

@@ -236,15 +236,15 @@ namespace PrivoNix
 
         private IEnumerator GoldEff()
         {
-            yield return StartCoroutine(GoldProgress1());
+            yield return StartCoroutine(GoldBurst());
             // Reads the saved total at this moment, so after the ad it counts up to the tripled
             // amount. This coroutine yields only one frame, so the count-up runs alongside the
             // fly-in.
-            yield return StartCoroutine(GoldProgress3(GoldText.GetComponent<Text>(), m_Gold, GameEntry.Setting.GetInt("Player.Gold"), 1.5f));
-            yield return StartCoroutine(GoldProgress2());
+            yield return StartCoroutine(GoldCountUp(GoldText.GetComponent<Text>(), m_Gold, GameEntry.Setting.GetInt("Player.Gold"), 1.5f));
+            yield return StartCoroutine(GoldFlyToCounter());
         }
 
-        private IEnumerator GoldProgress1()
+        private IEnumerator GoldBurst()
         {
             s = DOTween.Sequence();
             for (int i = 0; i < Golds.Count; i++)
@@ -258,7 +258,7 @@ namespace PrivoNix
             yield return new WaitForSeconds(boomFly + (Golds.Count - 1) * boomDelay);
         }
 
-        private IEnumerator GoldProgress2()
+        private IEnumerator GoldFlyToCounter()
         {
             s = DOTween.Sequence();
             flyDelayTotal = 0;
@@ -290,7 +290,7 @@ namespace PrivoNix
 
         }
 
-        private IEnumerator GoldProgress3(Text coinText, int startValue, int endValue, float spaceTime)
+        private IEnumerator GoldCountUp(Text coinText, int startValue, int endValue, float spaceTime)
         {
             // Floored so the counter shows whole coins while the tween runs.
             DOTween.To(value => { coinText.text = Mathf.Floor(value).ToString(); }, startValue, endValue, spaceTime);
